@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace WelmeLin.Platforms
+{
+    public class BuildPlatformSettings : ScriptableObject
+    {
+        public Platform CurrentPlatform;
+    }
+}

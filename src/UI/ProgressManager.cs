@@ -1,0 +1,80 @@
+using System.Collections;
+using WelmeLin.Utils;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace WelmeLin.UI
+{
+    public class ProgressManager : Singleton<ProgressManager>
+    {
+        [SerializeField] private RectTransform _rect;
+
+        private float _current;
+        private float _max;
+
+        [SerializeField] private float _fillAnimDuration = 0.5f;
+
+        /// <summary>
+        /// Each increment adds 1000, so _max must be in the same units; IncrementMax adds only 1.
+        /// </summary>
+        public void IncrementProgress() { UpdateFill (_current + 1000); }
+
+        public void UpdateProgress (float newProgress) { UpdateFill (newProgress); }
+
+        public void IncrementMax()
+        {
+            _max++;
+            UpdateFillImmediate();
+        }
+
+        public void UpdateMaxImmediate (float max)
+        {
+            _max = max;
+            UpdateFillImmediate();
+        }
+
+        private void UpdateFillImmediate()
+        {
+            // Fill is the anchorMax.x fraction; example: current 500 and max 2000 give 0.25. A
+            // _max of 0 gives a division by zero.
+            float newPercent = (_current*1f)/(_max*1f);
+            _rect.anchorMax = new Vector2 (newPercent, _rect.anchorMax.y);
+        }
+
+        private void UpdateFill (float newProgress)
+        {
+            // Stops the running tween and its pending commit so two fills don't fight over the
+            // bar.
+            iTween.Stop (gameObject);
+            StopAllCoroutines();
+
+            iTween.ValueTo (gameObject, new System.Collections.Hashtable
+            {
+                {"from", _current},
+                {"to", newProgress},
+                {"time", _fillAnimDuration},
+                {"onupdatetarget", gameObject},
+                {"onupdate", "TweenFill"},
+                {"easeType", iTween.EaseType.easeInOutSine},
+            });
+
+            StartCoroutine (DelayedUpdateCurrent (newProgress));
+        }
+
+        /// <summary>
+        /// _current changes only after the animation, so an increment called mid-animation starts
+        /// from the old value.
+        /// </summary>
+        private IEnumerator DelayedUpdateCurrent (float newProgress)
+        {
+            yield return new WaitForSeconds (_fillAnimDuration);
+            _current = newProgress;
+        }
+
+        private void TweenFill (float value)
+        {
+            float newPercent = (value*1f)/(_max*1f);
+            _rect.anchorMax = new Vector2 (newPercent, _rect.anchorMax.y);
+        }
+    }
+}

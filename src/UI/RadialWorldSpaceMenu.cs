@@ -1,0 +1,12 @@
+using WelmeLin.Characters.Behaviours;
+using WelmeLin.Utils;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace WelmeLin.UI
+{
+    public class RadialWorldSpaceMenu : MonoBehaviour
+    {
+        
+    }
+}

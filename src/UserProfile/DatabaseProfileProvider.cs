@@ -1,0 +1,9 @@
+using WelmeLin.Database;
+using WelmeLin.Utils;
+
+namespace WelmeLin.UserProfile
+{
+    public class DatabaseProfileProvider : IUserProfileProvider
+    {
+    }
+}

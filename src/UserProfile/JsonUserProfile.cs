@@ -1,0 +1,8 @@
+using WelmeLin.Database.Models;
+
+namespace WelmeLin.UserProfile
+{
+    public class JsonUserProfile : IUserProfile
+    {
+    }
+}
