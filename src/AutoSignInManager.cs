@@ -1,10 +1,3 @@
-using AchievementSystem;
-using PlayFab;
-using PlayFab.AdminModels;
-using PlayFab.DataModels;
-using PlayFab.ProfilesModels;
-using RoboRyanTron.Unite2017.Events;
-using RoboRyanTron.Unite2017.Variables;
 using WelmeLin.UserProfile;
 using TMPro;
 using UnityEngine;

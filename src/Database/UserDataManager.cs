@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using WelmeLin.Http;
-using WelmeLin.ManagerScenes;
 using WelmeLin.Utils;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,5 +1,4 @@
 using System;
-using WelmeLin.LMS;
 using WelmeLin.UI;
 using WelmeLin.Utils;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using WelmeLin.Logs;
-using WelmeLin.UserInput;
 using WelmeLin.Utils;
 using UnityEngine;
 

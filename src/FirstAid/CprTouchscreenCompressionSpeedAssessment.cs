@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using WelmeLin.Logs;
-using WelmeLin.UserInput;
 using WelmeLin.Utils;
 using UnityEngine;
 

@@ -33,7 +33,7 @@ namespace WelmeLin.Sequences
         {
             if (_character != null && _character.UseCustomCaptions)
             {
-                Singleton<CaptionsManager>.Instance.SwitchCaptionsSource(_character.CaptionsPanel, _character.CaptionsText);
+                Singleton<CaptionsManager>.Instance.SwitchCaptionsSource(_character.CaptionsPanel, _character.CaptionsText, null, null, null);
                 Singleton<CaptionsManager>.Instance.ChangeCaptions(_localizedCaptions, _character);
             }
             else

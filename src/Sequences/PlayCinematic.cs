@@ -165,7 +165,7 @@ namespace WelmeLin.Sequences
                 // custom captions.
                 if (!useDefaultCaptions)
                     Singleton<CaptionsManager>.Instance.SwitchCaptionsSource(_character.CaptionsPanel,
-                        _character.CaptionsText);
+                        _character.CaptionsText, null, null, null);
                 Singleton<CaptionsManager>.Instance.ChangeCaptions(_localizedCaptions, _character);
             }
             else

@@ -1,4 +1,3 @@
-using WelmeLin.Characters.Behaviours;
 using WelmeLin.Utils;
 using UnityEngine;
 using UnityEngine.UI;

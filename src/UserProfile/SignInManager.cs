@@ -1,5 +1,4 @@
 using System;
-using WelmeLin.Characters.Behaviours;
 using WelmeLin.Database;
 using WelmeLin.Utils;
 using UnityEngine;

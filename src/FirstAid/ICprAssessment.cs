@@ -1,0 +1,14 @@
+namespace WelmeLin.FirstAid
+{
+    public interface ICprAssessment
+    {
+    }
+
+    public interface ICprTouchscreenAssessment
+    {
+    }
+
+    public interface ICprScore
+    {
+    }
+}

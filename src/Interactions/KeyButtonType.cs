@@ -1,0 +1,10 @@
+namespace WelmeLin.Interactions
+{
+    public enum KeyButtonType
+    {
+        Character,
+        Enter,
+        Backspace,
+        Back
+    }
+}

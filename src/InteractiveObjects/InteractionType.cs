@@ -1,0 +1,8 @@
+namespace WelmeLin.InteractiveObjects
+{
+    public enum InteractionType
+    {
+        Press,
+        Touch
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelmeLin.Localization
+{
+    public enum Language
+    {
+        English
+    }
+}

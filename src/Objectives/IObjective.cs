@@ -1,0 +1,11 @@
+namespace WelmeLin.Objectives
+{
+    public interface IObjective
+    {
+    }
+
+    public interface IProgressObjective
+    {
+        float ProgressPercentage { get; }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace WelmeLin.OvrScripts
+{
+    public class FinalIkController : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace WelmeLin.Platforms
+{
+    public enum Platform
+    {
+        VR,
+        PC,
+        Mobile,
+        All
+    }
+}

@@ -1,0 +1,8 @@
+namespace WelmeLin.PlayerCamera
+{
+    public enum PlayerViewType
+    {
+        Gameplay,
+        Touchscreen
+    }
+}

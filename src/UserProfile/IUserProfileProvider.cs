@@ -1,0 +1,13 @@
+namespace WelmeLin.UserProfile
+{
+    public interface IUserProfileProvider
+    {
+    }
+}
+
+namespace WelmeLin.Database.Models
+{
+    public interface IUserProfile
+    {
+    }
+}

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using UnityEngine;
+using WelmeLin.Platforms;
+using WelmeLin.Sequences;
+using Xunit;
+using static WelmeLin.Tests.SceneHelper;
+
+namespace WelmeLin.Tests
+{
+    public class TrainingFlowTests
+    {
+        [Fact]
+        public void ManagerPlaysStageSequencesInOrderThenTheNextStageAndSkipsOnBackquoteP()
+        {
+            New(Platform.PC);
+            Sequence first = null, second = null;
+            Stage one = null, two = null;
+            Host.Load(() =>
+            {
+                var root = Obj("Stages");
+                one = Add<Stage>("Stage 1", root, "_name", "One", "Platform", Platform.All);
+                first = Add<Sequence>("A", one.gameObject, "_name", "A");
+                Add<WaitDuration>("wait", first.gameObject, "_seconds", 1f, "Delay", 0.5f);
+                second = Add<Sequence>("B", one.gameObject, "_name", "B");
+                Add<WaitDuration>("wait", second.gameObject, "_seconds", 1f);
+                two = Add<Stage>("Stage 2", root, "_name", "Two", "Platform", Platform.All);
+                Add<Wait>("hold", Add<Sequence>("C", two.gameObject, "_name", "C").gameObject);
+                root.Add<SequenceManager>("Stages", new List<Stage> { one, two });
+            });
+
+            Host.Run(1.3f);
+            Assert.True(first.IsActive);
+            Assert.False(second.IsActive);
+            Host.Run(0.4f);
+            Assert.True(first.IsComplete);
+            Assert.True(second.IsActive);
+            Assert.False(two.IsActive);
+            Host.Run(1.1f);
+            Assert.True(one.IsComplete);
+            Assert.True(two.IsActive);
+
+            Host.Run(5f);
+            Assert.False(two.IsComplete);
+            Input.Press(KeyCode.BackQuote);
+            Input.Press(KeyCode.P);
+            Host.Frame();
+            Assert.True(two.IsComplete);
+            Assert.Empty(Host.Errors);
+        }
+    }
+}
