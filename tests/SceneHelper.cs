@@ -1,7 +1,10 @@
 using System.IO;
 using UnityEngine;
+using WelmeLin.InteractiveObjects;
 using WelmeLin.Logs;
 using WelmeLin.Platforms;
+using WelmeLin.PlayerCamera;
+using WelmeLin.Sequences;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,10 +21,42 @@ namespace WelmeLin.Tests
         {
             Host.Reset();
             LogManager.LoggingEnabled = true;
+            SequenceManager.AutoStart = true;
+            Time.timeScale = 1f;
             PlatformManager.CurrentPlatform = platform;
             Resources.Register("Builds/BuildSettings", new BuildPlatformSettings { CurrentPlatform = platform });
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "welmelin-tests", Path.GetRandomFileName());
             Directory.CreateDirectory(Application.persistentDataPath);
+        }
+
+        /// <summary>
+        /// The player prefabs the views manager loads, the VR player with the hand hierarchy that
+        /// PlayerReferencesManager looks up, and the managers that instantiate them.
+        /// </summary>
+        public static PlayerViewsManager Players()
+        {
+            foreach (var name in new[] { "Mobile Player", "VR Player", "Touchscreen Camera", "VR Only Touchscreen Camera" })
+                Resources.Register("Player/Prefabs/" + name, Host.Asset(() => Player(name)));
+            var root = Obj("_Persistent Player");
+            root.AddComponent<PlatformManager>();
+            return root.AddComponent<PlayerViewsManager>();
+        }
+
+        private static GameObject Player(string name)
+        {
+            var player = Obj(name);
+            var camera = Obj("Camera", player);
+            camera.AddComponent<Animator>();
+            player.Add<PlayerView>("_name", name, "_camera", camera.AddComponent<Camera>());
+            var models = Obj("Hand Models", player);
+            foreach (var side in new[] { "Right", "Left" })
+            {
+                var rig = Obj($"LoPoly_Hands_{side}_Rig", models);
+                Obj($"LoPoly_Hand_Mesh_{side}", rig).AddComponent<SkinnedMeshRenderer>();
+                var palm = Obj($"{side[0]}_Palm", Obj($"{side[0]}_Wrist", rig));
+                Obj($"{side}InteractiveHand", palm).AddComponent<InteractiveHand>();
+            }
+            return player;
         }
 
         public static GameObject Obj(string name, GameObject parent = null)

@@ -63,9 +63,12 @@ namespace WelmeLin.Tweening
 
         public void CancelTweensOnGameObject(GameObject gameObjectToCancel, bool complete = false)
         {
-            // Kills tweens by target, which covers tweens started on this object. Tweens on its
-            // transform or rigidbody have those as their target instead.
+            // Tweens started through this manager have the object's transform or rigidbody as their
+            // target, so those are killed as well as the object itself.
             DOTween.Kill(gameObjectToCancel, complete);
+            DOTween.Kill(gameObjectToCancel.transform, complete);
+            if (gameObjectToCancel.GetComponent<Rigidbody>() != null)
+                DOTween.Kill(gameObjectToCancel.GetComponent<Rigidbody>(), complete);
         }
     }
 }

@@ -53,6 +53,7 @@ namespace WelmeLin.UI
             CurrentCaptionsText  = captionsText;
             CurrentAvatarPanel   = avatarPanel;
             CurrentAvatarImage   = avatarImage;
+            CurrentNextButton    = nextButton;
         }
 
         public void ResetCaptionsSourceToDefault()
@@ -61,6 +62,7 @@ namespace WelmeLin.UI
             CurrentCaptionsText  = _defaultCaptionsText;
             CurrentAvatarPanel   = _defaultAvatarPanel;
             CurrentAvatarImage   = _defaultAvatarImage;
+            CurrentNextButton    = DefaultNextButton;
         }
 
         public void ChangeCaptions (List<Caption> localizedCaptions, Character character)
@@ -130,6 +132,8 @@ namespace WelmeLin.UI
 
         public void ToggleNextButton (bool state)
         {
+            if (CurrentNextButton != null) { CurrentNextButton.gameObject.SetActive (state); }
+
             if (state)
             {
                 // Cancels a pending hide so the panel stays visible while the next button is on.
