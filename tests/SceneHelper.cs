@@ -1,6 +1,10 @@
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 using WelmeLin.InteractiveObjects;
+using WelmeLin.Objectives;
+using WelmeLin.Tweening;
+using WelmeLin.Utils;
 using WelmeLin.Logs;
 using WelmeLin.Platforms;
 using WelmeLin.PlayerCamera;
@@ -40,6 +44,30 @@ namespace WelmeLin.Tests
             var root = Obj("_Persistent Player");
             root.AddComponent<PlatformManager>();
             return root.AddComponent<PlayerViewsManager>();
+        }
+
+        /// <summary>The objectives root: its manager with the tooltip prefabs of both platforms, and TweenManager.</summary>
+        public static GameObject Objectives()
+        {
+            var tooltip = Host.Asset(() =>
+            {
+                var go = Obj("Tooltip");
+                go.AddComponent<LookAtActiveCamera>();
+                return go.Add<ObjectivesTooltip>("_iconImage", Add<Image>("Icon", go), "_objectiveText", Add<Text>("Tooltip Text", go),
+                    "_radialFillImage", Add<Image>("Fill", go), "_canvasGroup", go.AddComponent<CanvasGroup>(),
+                    "_smoothFollow", go.AddComponent<SmoothFollow>(), "_audioSource", go.AddComponent<AudioSource>());
+            });
+            var touchscreenTooltip = Host.Asset(() =>
+            {
+                var go = Obj("Touchscreen Tooltip");
+                return go.Add<ObjectivesTooltipTouchscreen>("_iconImage", Add<Image>("Icon", go), "_objectiveText", Add<Text>("Tooltip Text", go),
+                    "_radialFillImage", Add<Image>("Fill", go), "_canvasGroup", go.AddComponent<CanvasGroup>(),
+                    "_smoothFollow", go.AddComponent<SmoothFollowTouchscreen>(), "_audioSource", go.AddComponent<AudioSource>());
+            });
+            var root = Obj("Objectives");
+            root.AddComponent<TweenManager>();
+            root.Add<ObjectivesManager>("_objectivesTooltipPrefab", tooltip, "_objectivesTooltipTouchscreenPrefab", touchscreenTooltip);
+            return root;
         }
 
         private static GameObject Player(string name)

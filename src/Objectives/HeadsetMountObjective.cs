@@ -1,6 +1,7 @@
 using WelmeLin.ApplicationUtils;
 using WelmeLin.Utils;
 using UnityEngine;
+using UnityEngine.XR;
 
 namespace WelmeLin.Objectives
 {
@@ -23,6 +24,8 @@ namespace WelmeLin.Objectives
         {
             if (!_isMonitoring)
                 return;
+
+            _isMounted = XRDevice.userPresence == UserPresenceState.Present;
 
             if (_expectedState == HeadsetState.OnHead && _isMounted)
             {

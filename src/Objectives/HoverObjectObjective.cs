@@ -5,8 +5,7 @@ using UnityEngine;
 namespace WelmeLin.Objectives
 {
     /// <summary>
-    /// Begin only raises the monitoring flag; nothing shown here reacts to a hover, so completion
-    /// comes through the forced paths.
+    /// Completes when the watched object is hovered while monitoring.
     /// </summary>
     public class HoverObjectObjective : Objective
     {
@@ -25,6 +24,13 @@ namespace WelmeLin.Objectives
         {
             base.Begin();
             _isMonitoring = true;
+            _objectProxy.OnHoveredEvent += OnHovered;
+        }
+
+        private void OnHovered(InteractiveObjectProxy proxy)
+        {
+            if (_isMonitoring)
+                Complete();
         }
 
         private void Update()
@@ -37,6 +43,7 @@ namespace WelmeLin.Objectives
         {
             base.Complete();
             _isMonitoring = false;
+            _objectProxy.OnHoveredEvent -= OnHovered;
         }
 
         public override void ForceComplete()

@@ -9,12 +9,14 @@ namespace WelmeLin.Objectives
     /// </summary>
     public class InteractionSliderObjective : Objective
     {
+        [SerializeField] private Slider _slider;
         [SerializeField] private float _expectedValue = 1;
         [SerializeField] private bool _useMin = true;
 
         public override void Begin()
         {
             base.Begin();
+            _slider.onValueChanged.AddListener(OnHorizontalSlide);
         }
 
         /// <summary>
@@ -36,6 +38,7 @@ namespace WelmeLin.Objectives
 
         public override void Complete()
         {
+            _slider.onValueChanged.RemoveListener(OnHorizontalSlide);
             base.Complete();
         }
 

@@ -119,6 +119,7 @@ namespace UnityEngine
             if (type == typeof(RectTransform))
                 return transform as RectTransform ?? Transform.MakeRect(this);
             var component = (Component)Activator.CreateInstance(type, true);
+            Cloner.FillSerialized(component);
             component.GameObjectRef = this;
             Components.Add(component);
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
@@ -289,6 +290,28 @@ namespace UnityEngine
     /// <summary>Makes a copy of an object tree with its serialized fields, as Instantiate does.</summary>
     internal static class Cloner
     {
+        /// <summary>As Unity's serializer does, a new component's serialized strings, lists, events and
+        /// serializable classes are never null.</summary>
+        internal static void FillSerialized(object target)
+        {
+            for (var type = target.GetType(); type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.GetValue(target) != null || field.IsInitOnly || field.IsNotSerialized || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null))
+                        continue;
+                    var t = field.FieldType;
+                    if (t == typeof(string))
+                        field.SetValue(target, "");
+                    else if (t.IsArray)
+                        field.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                    else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) || typeof(Events.UnityEventBase).IsAssignableFrom(t)
+                        || t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                        field.SetValue(target, Activator.CreateInstance(t));
+                }
+            }
+        }
+
         public static T Clone<T>(T original, Transform parent, bool activate = true) where T : Object
         {
             var sourceRoot = original is GameObject g ? g : ((Component)(Object)original).gameObject;

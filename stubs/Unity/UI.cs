@@ -8,6 +8,8 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
+    public delegate void UnityAction<T0>(T0 arg0);
+
     public abstract class UnityEventBase
     {
     }
@@ -24,6 +26,23 @@ namespace UnityEngine.Events
         {
             foreach (var listener in _listeners.ToList())
                 listener();
+        }
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { _listeners.Remove(call); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (var listener in _listeners.ToList())
+                listener(arg0);
         }
     }
 }
@@ -93,6 +112,30 @@ namespace UnityEngine.UI
                 return false;
             onClick.Invoke();
             return true;
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        private float _value;
+
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+
+        /// <summary>Setting a new value (as a drag of the handle does) raises onValueChanged.</summary>
+        public float value
+        {
+            get { return _value; }
+            set
+            {
+                if (_value == value)
+                    return;
+                _value = value;
+                onValueChanged.Invoke(value);
+            }
         }
     }
 
