@@ -145,7 +145,10 @@ namespace WelmeLin.Example
 
             var parts = Obj("CPR Parts");
             var depth = Obj("Depth Analyser", parts);
-            depth.AddComponent<Animation>();
+            var compress = new AnimationClip();
+            compress.SetCurve("", typeof(CprTouchscreenCompressionDepthAnalyser), "CompressionPercentage",
+                new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.1f, 1f), new Keyframe(0.2f, 0f)));
+            depth.AddComponent<Animation>().clip = compress;
             var speed = Obj("Speed Analyser", parts);
             var breath = Obj("Breath Analyser", parts);
             Add<CprHandSnapper>(breath, "_interlockedHands", Obj("Head Tilt Hands", null, false));

@@ -217,7 +217,9 @@ namespace WelmeLin.Tests
                 var go = show.gameObject;
                 go.Add<PlayAudio>("_audio", speaker, "_clip", new AudioClip { length = 2f });
                 go.Add<StopAudio>("_audio", other);
-                go.Add<PlayAnimation>("_animation", animation, "_clip", new AnimationClip());
+                var clip = new AnimationClip();
+                clip.SetCurve("", typeof(Camera), "fieldOfView", AnimationCurve.Linear(0, 60, 2, 30));
+                go.Add<PlayAnimation>("_animation", animation, "_clip", clip);
                 go.Add<PlayAnimator>("_animationController", animator, "_animationParameterName", "Walk");
                 go.Add<PlayAnimatorState>("_animationController", animator, "_animationStateName", "Wave");
                 go.Add<PlayTimeline>("_director", director, "_timeline", new TimelineAsset { duration = 1.5 });

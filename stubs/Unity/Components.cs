@@ -197,22 +197,63 @@ namespace UnityEngine
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayedAtPoint.Add(clip); }
     }
 
+    /// <summary>Curves that drive a field or property of a component, by path under the animated object.</summary>
     public class AnimationClip : Object
     {
+        internal readonly List<(string path, Type type, string property, AnimationCurve curve)> Curves = new List<(string, Type, string, AnimationCurve)>();
+
+        public float length { get { return Curves.Count == 0 ? 0f : Curves.Max(c => c.curve.keys.Length == 0 ? 0f : c.curve.keys[c.curve.keys.Length - 1].time); } }
+
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { Curves.Add((relativePath, type, propertyName, curve)); }
     }
 
+    /// <summary>Plays its clip in game time, setting what the clip's curves drive.</summary>
     public class Animation : Behaviour
     {
+        internal static readonly List<Animation> Playing = new List<Animation>();
+        private float _time;
+
         public AnimationClip clip { get; set; }
         public bool isPlaying { get; private set; }
 
         public bool Play()
         {
             isPlaying = clip != null;
+            _time = 0f;
+            if (isPlaying && !Playing.Contains(this))
+                Playing.Add(this);
+            Sample();
             return isPlaying;
         }
 
-        public void Stop() { isPlaying = false; }
+        public void Stop()
+        {
+            isPlaying = false;
+            Playing.Remove(this);
+        }
+
+        internal void Advance(float deltaTime)
+        {
+            if (this == null || !isActiveAndEnabled)
+                return;
+            _time += deltaTime;
+            Sample();
+            if (_time >= clip.length)
+                Stop();
+        }
+
+        private void Sample()
+        {
+            if (clip == null)
+                return;
+            foreach (var (path, type, property, curve) in clip.Curves)
+            {
+                var target = string.IsNullOrEmpty(path) ? transform : transform.Find(path);
+                var component = target == null ? null : target.gameObject.GetComponent(type);
+                if (component != null)
+                    component.Set(property, curve.Evaluate(_time));
+            }
+        }
     }
 
     [Serializable]
