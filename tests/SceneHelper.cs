@@ -95,6 +95,11 @@ namespace WelmeLin.Tests
             return go;
         }
 
+        public static void Near(Vector3 expected, Vector3 actual)
+        {
+            Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"expected {expected.x} {expected.y} {expected.z}, was {actual.x} {actual.y} {actual.z}");
+        }
+
         /// <summary>Adds a component and sets its fields: name, value, name, value...</summary>
         public static T Add<T>(this GameObject go, params object[] fields) where T : Component
         {
