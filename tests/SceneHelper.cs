@@ -21,8 +21,11 @@ namespace WelmeLin.Tests
     /// </summary>
     public static class SceneHelper
     {
+        private static readonly string ShippedStreamingAssets = Application.streamingAssetsPath;
+
         public static void New(Platform platform)
         {
+            Application.streamingAssetsPath = ShippedStreamingAssets;
             Host.Reset();
             LogManager.LoggingEnabled = true;
             SequenceManager.AutoStart = true;

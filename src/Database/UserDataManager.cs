@@ -74,8 +74,7 @@ namespace WelmeLin.Database
         /// </summary>
         public bool RequestPing()
         {
-            HttpRequester.Instance.GetRequest(_baseUrl, _pingUrl, _headers);
-            var data = string.Empty;
+            var data = HttpRequester.Instance.GetRequest(_baseUrl, _pingUrl, _headers);
 
             var statusString = JsonParser.ParseValue(data, "status");
             var online = statusString == "Ok";
@@ -88,8 +87,7 @@ namespace WelmeLin.Database
         /// </summary>
         public KeyValuePair[] RequestAllAppSettings()
         {
-            HttpRequester.Instance.GetRequest(_baseUrl, _appSettingsUrl, _headers);
-            var data = string.Empty;
+            var data = HttpRequester.Instance.GetRequest(_baseUrl, _appSettingsUrl, _headers);
 
             var deserialized = JsonConvert.DeserializeObject<KeyValuePair[]>(data);
 
@@ -108,8 +106,7 @@ namespace WelmeLin.Database
             form.AddField("username", email);
             form.AddField("password", password);
 
-            HttpRequester.Instance.PostRequest(_baseUrl, _userAuthUrl, _headers, form);
-            var data = string.Empty;
+            var data = HttpRequester.Instance.PostRequest(_baseUrl, _userAuthUrl, _headers, form);
 
             var username = JsonParser.ParseValue(data, "username");
             var firstName = JsonParser.ParseValue(data, "firstName");

@@ -8,22 +8,35 @@ using WelmeLin.Utils;
 namespace WelmeLin.Http
 {
     /// <summary>
-    /// Sends requests through the shared singleton and only logs the response text or the error.
+    /// Sends requests through the shared singleton, logs the response text or the error, and hands the
+    /// response text back once it has arrived.
     /// </summary>
     public class HttpRequester : Singleton<HttpRequester>
     {
-        public void GetRequest(string baseUrl, string requestUrl, Dictionary<string, string> headers)
+        public string GetRequest(string baseUrl, string requestUrl, Dictionary<string, string> headers)
         {
             // A null body makes WWW issue a GET; passing form data makes it a POST.
             WWW www = new WWW(FormUrl(baseUrl, requestUrl), null, headers);
             // Started by name so it runs on this instance.
             StartCoroutine("Response", www);
+            return ResponseText(www);
         }
 
-        public void PostRequest(string baseUrl, string requestUrl, Dictionary<string, string> headers, WWWForm form)
+        public string PostRequest(string baseUrl, string requestUrl, Dictionary<string, string> headers, WWWForm form)
         {
             WWW www = new WWW(FormUrl(baseUrl, requestUrl), form.data, headers);
             StartCoroutine("Response", www);
+            return ResponseText(www);
+        }
+
+        private static string ResponseText(WWW www)
+        {
+            while (!www.isDone)
+            {
+                System.Threading.Thread.Sleep(1);
+            }
+
+            return www.text;
         }
 
         private string FormUrl(string baseUrl, string requestUrl)

@@ -85,6 +85,13 @@ namespace WelmeLin.Stubs
                 return _enrolments.FirstOrDefault(e => e.Email.Equals(email, StringComparison.OrdinalIgnoreCase) && e.CourseDescription == courseDescription)?.Status;
         }
 
+        /// <summary>Registers an account, as the customers route does for a signed-up trainee.</summary>
+        public void AddAccount(string email, string firstName, string lastName, string password)
+        {
+            lock (_lock)
+                _accounts[email] = new Account { FirstName = firstName, LastName = lastName, Password = password };
+        }
+
         public bool HasAccount(string email)
         {
             lock (_lock)
