@@ -11,6 +11,7 @@ public class TurnOffIfCurrentSceneIs : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        gameObject.SetActive(false);
+        if (SceneManager.GetActiveScene().name == sceneName)
+            gameObject.SetActive(false);
     }
 }

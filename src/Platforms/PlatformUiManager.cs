@@ -71,6 +71,12 @@ public class PlatformUiManager : Singleton<PlatformUiManager>
                 rescaler.RectTransform.anchorMax = (isVr) ? rescaler.VrMaxAnchors : rescaler.MobileMaxAnchors;
             }
 
+            if (rescaler.ChangeOffset == true)
+            {
+                rescaler.RectTransform.offsetMin = (isVr) ? rescaler.VrOffsetMin : rescaler.MobileOffsetMin;
+                rescaler.RectTransform.offsetMax = (isVr) ? rescaler.VrOffsetMax : rescaler.MobileOffsetMax;
+            }
+
             if (rescaler.ChangeAnchoredPosition == true)
                 rescaler.RectTransform.anchoredPosition = (isVr) ? rescaler.VrAnchoredPosition : rescaler.MobileAnchoredPosition;
         }
