@@ -9,6 +9,7 @@ using WelmeLin.InteractiveObjects;
 using WelmeLin.Objectives;
 using WelmeLin.Platforms;
 using WelmeLin.PlayerCamera;
+using WelmeLin.Sequences;
 using Xunit;
 using static WelmeLin.Tests.SceneHelper;
 
@@ -116,7 +117,8 @@ namespace WelmeLin.Tests
                 return crate;
             });
             occupied.CurrentlyAnchoredObject = Add<InteractiveObjectProxy>("Other", null).InteractiveObject;
-            crate.CanSelect = true;
+            var enable = Add<ToggleInteractiveObjects>("Enable", null, "_state", true, "_interactiveObjectProxies", new List<InteractiveObjectProxy> { crate });
+            enable.InternalPlay();
             var deselected = 0;
             crate.OnDeselectedEvent += p => deselected++;
 
@@ -130,7 +132,7 @@ namespace WelmeLin.Tests
             Host.Run(1f);
             Assert.Same(free, crate.CurrentAnchor);
 
-            crate.CanSelect = false;
+            enable.Set("_state", false).Skip();
             Drag(new Vector3(0.5f, 0.9f, 0), Left);
             Assert.Equal(new Vector3(0.5f, 0.9f, 0), crate.transform.position);
         }

@@ -103,25 +103,30 @@ namespace WelmeLin.Tests
                 head.position = new Vector3(0, 0, 2);
                 return new Objective[]
                 {
-                    Add<LookDirectionObjective>("Look", root, "_lookTarget", head, "_dotThreshold", 0.9f),
-                    Add<CameraProximityAndLookObjective>("Near and look", root, "_proximityTarget", head, "_rangeThreshold", 1f, "_lookTarget", head, "_dotThreshold", 0.9f),
+                    Add<LookDirectionObjective>("Look", root, "Name", "Look at the patient", "TooltipTarget", head, "_lookTarget", head, "_dotThreshold", 0.9f),
+                    Add<CameraProximityAndLookObjective>("Near and look", root, "ShowTooltip", false, "_proximityTarget", head, "_rangeThreshold", 1f, "_lookTarget", head, "_dotThreshold", 0.9f),
                 };
             });
             foreach (var objective in objectives)
                 objective.Begin();
             ActiveCamera.transform.position = new Vector3(0, 0, 1.5f);
             ActiveCamera.transform.eulerAngles = new Vector3(0, 180, 0);
-            Host.Run(0.1f);
+            Host.Run(1f);
             Assert.All(objectives, o => Assert.False(o.IsComplete));
+            var tooltip = Host.Find("Tooltip(Clone)").transform;
+            Assert.Equal("Look at the patient", tooltip.GetComponentInChildren<Text>().text);
+            Assert.True(Vector3.Distance(tooltip.position, new Vector3(0, 0.15f, 2)) < 0.05f);
+            Assert.True(Vector3.Dot(tooltip.forward, (tooltip.position - ActiveCamera.transform.position).normalized) > 0.99f);
             ActiveCamera.transform.eulerAngles = Vector3.zero;
             Host.Run(0.1f);
             Assert.All(objectives, o => Assert.True(o.IsComplete));
         }
 
         [Fact]
-        public void JointObjectiveCompletesInsideItsRangeAndPutsTheHandleBack()
+        public void JointObjectivesCompleteInsideTheirRangeAndPutTheHandleBack()
         {
-            DragJoint handle = null;
+            DragJoint handle = null, lever = null;
+            JointSubstituteObjective tilt = null;
             var objective = Scene(Platform.Mobile, root =>
             {
                 var joint = Obj("Arm");
@@ -130,18 +135,32 @@ namespace WelmeLin.Tests
                 handle = Add<DragJoint>("Handle", null, "_effector", joint.transform);
                 handle.gameObject.AddComponent<SphereCollider>();
                 var movable = joint.Add<MovableJoint>("_endPosition", end, "_dragHotspot", handle.transform, "DragJoint", handle);
+
+                var jaw = Obj("Jaw");
+                var jawEnd = Obj("Jaw End").transform;
+                jawEnd.position = new Vector3(0, 1, 0);
+                var lineEnd = Obj("Line End").transform;
+                lineEnd.position = new Vector3(0, 0, 1);
+                lever = Add<DragJoint>("Lever", null, "_effector", jaw.transform);
+                lever.gameObject.AddComponent<SphereCollider>();
+                var substitute = jaw.Add<MovableJointSubstitute>("_jointEndPosition", jawEnd, "_dragStartPosition", Obj("Line Start").transform,
+                    "_dragEndPosition", lineEnd, "_dragHotspot", lever.transform, "DragJoint", lever);
+                tilt = Add<JointSubstituteObjective>("Tilt", root, "_jointSubstitute", substitute, "_requiredRangeMin", 0.4f, "_requiredRangeMax", 0.6f);
                 return Add<JointRotationObjective>("Bend", root, "_joint", movable, "_requiredRangeMin", 0.4f, "_requiredRangeMax", 0.6f);
             });
             Host.Frame();
             objective.Begin();
+            tilt.Begin();
             handle.transform.position = new Vector3(0.2f, 0, 0);
             Host.Frame();
             Assert.Equal(0.2f, objective.ProgressPercentage, 3);
             Assert.False(objective.IsComplete);
             handle.transform.position = new Vector3(0.5f, 0, 0);
+            lever.transform.position = new Vector3(0, 0, 0.5f);
             Host.Frame();
-            Assert.True(objective.IsComplete);
+            Assert.True(objective.IsComplete && tilt.IsComplete);
             Assert.Equal(new Vector3(0.5f, 0, 0), handle.transform.position);
+            Assert.Equal(new Vector3(0, 0.5f, 0), lever.transform.position);
         }
 
         [Fact]

@@ -11,6 +11,7 @@ using WelmeLin.Characters;
 using WelmeLin.Database;
 using WelmeLin.Example;
 using WelmeLin.FirstAid;
+using WelmeLin.InteractiveObjects;
 using WelmeLin.Localization;
 using WelmeLin.Objectives;
 using WelmeLin.Platforms;
@@ -123,6 +124,10 @@ namespace WelmeLin.Tests
                 var parked = Obj("Parked");
                 parked.SetActive(false);
                 joint = Add<MovableJoint>("Joint", parked);
+                joint.gameObject.AddComponent<MovableBlendshape>();
+                joint.gameObject.AddComponent<MovableJointSubstitute>();
+                joint.gameObject.AddComponent<RollableBody>();
+                joint.gameObject.AddComponent<InteractiveButtonProxy>();
                 highlight = Obj("Highlight");
                 highlight.SetActive(false);
                 item = Obj("Item");
@@ -138,6 +143,10 @@ namespace WelmeLin.Tests
                 go.Add<ToggleSkinnedMeshRenderers>("_state", false, "_skinnedMeshRenderers", new List<SkinnedMeshRenderer> { skin });
                 go.Add<ToggleComponents>("_state", false, "_components", new List<MonoBehaviour> { component });
                 go.Add<ToggleJoints>("_state", false, "_movableJoints", new List<MovableJoint> { joint });
+                go.Add<ToggleBlendshape>("_state", false, "_movableBlendshapes", new List<MovableBlendshape> { joint.GetComponent<MovableBlendshape>() });
+                go.Add<ToggleJointSubstitutes>("_state", false, "_movableJointSubstitutes", new List<MovableJointSubstitute> { joint.GetComponent<MovableJointSubstitute>() });
+                go.Add<ToggleRollableBody>("_state", false, "_rollableBody", joint.GetComponent<RollableBody>());
+                go.Add<ToggleInteractiveButtons>("_state", false, "_interactiveButtonProxies", new List<InteractiveButtonProxy> { joint.GetComponent<InteractiveButtonProxy>() });
                 go.Add<ToggleCanPause>("_state", false);
                 go.Add<ToggleSceneLighting>("_intensity", 0.25f);
                 go.Add<ToggleFocusObject>("_state", true, "_focusObject", item.Add<FocusObject>("_highlight", highlight));
@@ -154,7 +163,9 @@ namespace WelmeLin.Tests
             Assert.True(toggles.IsComplete);
             Assert.True(plain.activeSelf);
             Assert.False(guarded.activeSelf);
-            Assert.False(collider.enabled || camera.enabled || skin.enabled || component.enabled || joint.enabled);
+            var parkedParts = new MonoBehaviour[] { component, joint, joint.GetComponent<MovableBlendshape>(), joint.GetComponent<MovableJointSubstitute>(), joint.GetComponent<RollableBody>() };
+            Assert.False(collider.enabled || camera.enabled || skin.enabled || parkedParts.Any(p => p.enabled));
+            Assert.False(joint.GetComponent<InteractiveButtonProxy>().CanPress);
             Assert.False(PauseManager.Instance.CanChangePauseState);
             Assert.Equal(0.25f, RenderSettings.ambientIntensity);
             Assert.True(highlight.activeSelf && arrow.activeSelf);
@@ -167,7 +178,8 @@ namespace WelmeLin.Tests
             foreach (var action in toggles.GetComponentsInChildren<SequenceAction>().Where(a => a.GetType().GetField("_state", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance) != null))
                 action.Set("_state", !(bool)action.Get("_state")).Skip();
             Assert.False(plain.activeSelf);
-            Assert.True(collider.enabled && camera.enabled && skin.enabled && component.enabled && joint.enabled);
+            Assert.True(collider.enabled && camera.enabled && skin.enabled && parkedParts.All(p => p.enabled));
+            Assert.True(joint.GetComponent<InteractiveButtonProxy>().CanPress);
             Assert.True(PauseManager.Instance.CanChangePauseState);
             Assert.False(arrow.activeSelf);
             Assert.True(highlight.activeSelf);
