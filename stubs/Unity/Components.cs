@@ -69,8 +69,6 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public bool isKinematic;
-        public Vector3 velocity;
 
         public Vector3 position
         {
@@ -85,7 +83,6 @@ namespace UnityEngine
         }
 
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-        public void MovePosition(Vector3 pos) { transform.position = pos; }
     }
 
     public class Shader : Object
@@ -150,8 +147,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<int, float> _weights = new Dictionary<int, float>();
 
-        public Mesh sharedMesh;
-
         public float GetBlendShapeWeight(int index) { return _weights.TryGetValue(index, out var w) ? w : 0f; }
         public void SetBlendShapeWeight(int index, float value) { _weights[index] = value; }
     }
@@ -186,15 +181,13 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public static readonly List<AudioClip> PlayedAtPoint = new List<AudioClip>();
-
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }
 
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayedAtPoint.Add(clip); }
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
     }
 
     /// <summary>Curves that drive a field or property of a component, by path under the animated object.</summary>

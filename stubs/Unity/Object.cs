@@ -173,16 +173,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return GameObjectRef.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return transform.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var c = t.GetComponent<T>();
-                if (c != null)
-                    return c;
-            }
-            return default;
-        }
     }
 
     public class Behaviour : Component
@@ -279,12 +269,10 @@ namespace UnityEngine
 
         public void CancelInvoke() { Engine.Invokes.RemoveAll(i => i.Target == this); }
         public void CancelInvoke(string methodName) { Engine.Invokes.RemoveAll(i => i.Target == this && i.Method == methodName); }
-        public bool IsInvoking(string methodName) { return Engine.Invokes.Any(i => i.Target == this && i.Method == methodName); }
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject { return Activator.CreateInstance<T>(); }
     }
 
     /// <summary>Makes a copy of an object tree with its serialized fields, as Instantiate does.</summary>

@@ -96,7 +96,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Host.Log(message?.ToString()); }
-        public static void LogWarning(object message) { Host.Log("Warning: " + message); }
 
         public static void LogError(object message)
         {
@@ -199,8 +198,6 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) { return Read().TryGetValue(key, out var v) ? int.Parse(v) : defaultValue; }
         public static void SetInt(string key, int value) { Write(key, value.ToString()); }
-        public static string GetString(string key, string defaultValue = "") { return Read().TryGetValue(key, out var v) ? v : defaultValue; }
-        public static void SetString(string key, string value) { Write(key, value); }
     }
 
     /// <summary>Handed on to Newtonsoft.Json over the fields Unity serializes.</summary>

@@ -21,8 +21,6 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
-        public int childCount { get { return Children.Count; } }
-        public Transform GetChild(int index) { return Children[index]; }
         public int GetSiblingIndex() { return _parent == null ? Engine.Objects.Where(g => g.transform._parent == null).ToList().IndexOf(gameObject) : _parent.Children.IndexOf(this); }
         public IEnumerator GetEnumerator() { return Children.ToList().GetEnumerator(); }
         public Transform root { get { return _parent == null ? this : _parent.root; } }
@@ -159,6 +157,5 @@ namespace UnityEngine
         public Vector2 sizeDelta;
         public Vector2 offsetMin;
         public Vector2 offsetMax;
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
     }
 }
