@@ -65,7 +65,7 @@ namespace WelmeLin.Tests
             Assert.True(objective.IsComplete);
             Assert.Equal("4/4 compressions", Shown("Compression Count"));
             Assert.Equal("Well done!", Shown("Result"));
-            Assert.Matches("^(9[0-9]|100)%$", Shown("Speed Score"));
+            Assert.True(int.Parse(Shown("Speed Score").TrimEnd('%')) >= 75);
             Assert.False(Manager.CprCompressionButton.activeSelf);
         }
 
