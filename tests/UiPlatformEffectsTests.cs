@@ -29,8 +29,6 @@ namespace WelmeLin.Tests
         public void UiFollowsWhatTheScriptsTellIt()
         {
             New(Platform.VR);
-            Screen.width = 1920;
-            Screen.height = 1080;
             CaptionsManager captions = null;
             CanvasGroup ownPanel = null;
             Text ownText = null;

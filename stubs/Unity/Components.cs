@@ -227,6 +227,8 @@ namespace UnityEngine
 
         internal void Advance(float deltaTime)
         {
+            if (this == null)
+                Playing.Remove(this);
             if (this == null || !isActiveAndEnabled)
                 return;
             _time += deltaTime;
