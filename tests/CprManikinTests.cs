@@ -154,6 +154,16 @@ namespace WelmeLin.Tests
             Host.Run(2f);
             Assert.True(timed.IsComplete);
             Assert.Matches("^[0-9]+%$", Shown("Overall Score"));
+
+            Host.Load(() => timed = Add<CprTimedAssessmentObjective>("Untouched", Host.Find("Objectives"), "_durationSeconds", 2));
+            wrmhl.Clear();
+            timed.Begin();
+            Host.Run(2.3f);
+            Assert.True(timed.IsComplete);
+            var guide = (AudioSource)Manager.CprSpeedAnalyser.Get("_audioSource");
+            guide.Stop();
+            Host.Run(1f);
+            Assert.False(guide.isPlaying);
         }
 
         [Fact]

@@ -115,6 +115,15 @@ namespace WelmeLin.Tests
             var expected = Manager.CprSpeedAnalyser.StopCpr(stream.CompressionTicks.ToList());
             Assert.Equal(Mathf.RoundToInt(expected) + "%", Shown("Overall Score"));
             Assert.False(Host.Find("CPR Canvas").activeSelf);
+
+            Host.Load(() => objective = Add<CprTimedAssessmentObjective>("Untouched", Host.Find("Objectives"), "_durationSeconds", 3));
+            objective.Begin();
+            Host.Run(5.3f);
+            Assert.True(objective.IsComplete);
+            var guide = (AudioSource)Manager.CprSpeedAnalyser.Get("_audioSource");
+            guide.Stop();
+            Host.Run(1f);
+            Assert.False(guide.isPlaying);
         }
 
         [Fact]

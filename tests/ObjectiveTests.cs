@@ -52,6 +52,7 @@ namespace WelmeLin.Tests
             Host.Run(0.5f);
             Assert.True(tooltip.activeSelf);
             Assert.Equal("Approach the patient", tooltip.GetComponentInChildren<Text>().text);
+            Assert.True(Vector3.Distance(new Vector3(960, 740, 0), tooltip.transform.position) < 10f);
             Assert.False(objective.IsComplete);
 
             ActiveCamera.transform.position = new Vector3(0, 0, 2.5f);

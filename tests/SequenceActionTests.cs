@@ -62,6 +62,10 @@ namespace WelmeLin.Tests
                 ui = Add<Button>("Ui", panel);
                 flow = Seq("Flow");
                 Add<WaitDuration>("Wait 1s", flow.gameObject, "_seconds", 1f);
+                var own = Add<CanvasGroup>("Own captions", null);
+                var character = Obj("Person").Add<Character>("UseCustomCaptions", true, "CaptionsPanel", own, "CaptionsText", Add<Text>("Own caption", own.gameObject));
+                Add<PlayCaption>("Caption", flow.gameObject, "_character", character, "_duration", 0.5f,
+                    "_localizedCaptions", new List<Caption> { new Caption { Language = Language.English, Text = "Over here" } });
                 Add<WaitForNextButton>("Next", flow.gameObject);
                 Add<WaitForUiButton>("Ui", flow.gameObject, "_button", ui, "_buttonPanel", panel);
                 Add<StartObjectiveAndWait>("Objective", flow.gameObject, "_objective", objective);

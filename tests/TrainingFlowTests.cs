@@ -12,11 +12,12 @@ namespace WelmeLin.Tests
         [Fact]
         public void ManagerPlaysStageSequencesInOrderThenTheNextStageAndSkipsOnBackquoteP()
         {
-            New(Platform.PC);
+            New(Platform.VR);
             Sequence first = null, second = null;
             Stage one = null, two = null;
             Host.Load(() =>
             {
+                Players();
                 var root = Obj("Stages");
                 one = Add<Stage>("Stage 1", root, "_name", "One", "Platform", Platform.All);
                 first = Add<Sequence>("A", one.gameObject, "_name", "A");
@@ -24,7 +25,9 @@ namespace WelmeLin.Tests
                 second = Add<Sequence>("B", one.gameObject, "_name", "B");
                 Add<WaitDuration>("wait", second.gameObject, "_seconds", 1f);
                 two = Add<Stage>("Stage 2", root, "_name", "Two", "Platform", Platform.All);
-                Add<Wait>("hold", Add<Sequence>("C", two.gameObject, "_name", "C").gameObject);
+                var third = Add<Sequence>("C", two.gameObject, "_name", "C");
+                Add<Wait>("hold", third.gameObject);
+                Add<MoveCamera>("move", third.gameObject, "_cameraDuration", 10f);
                 root.Add<SequenceManager>("Stages", new List<Stage> { one, two });
             });
 

@@ -146,6 +146,8 @@ namespace WelmeLin.FirstAid
                 // A partial compression set is still scored and added, so time spent mid-set
                 // counts toward the totals.
                 CalculateCompressionScore(true);
+                // A set with no compression never reaches SpeedAnalyser.StopCpr, so the beat stops here.
+                SpeedAnalyser.StopSpeedGuide();
                 
                 CprManager.Instance.CprHandSnapper.StopCpr();
             }

@@ -130,6 +130,8 @@ namespace WelmeLin.FirstAid
                 CompressionCounter.OnRequiredCompressionsReached -= FinishedCompressions;
                 _doingCompressions = false;
                 CalculateCompressionScore(true);
+                // A set with no compression never reaches SpeedAnalyser.StopCpr, so the beat stops here.
+                SpeedAnalyser.StopSpeedGuide();
                 CprTouchscreenManager.Instance.CprHandSnapper.ToggleInterlockedHands(false);
             }
             else if (_doingBreathing)

@@ -106,6 +106,13 @@ namespace WelmeLin.Sequences
             // The pending finish is stopped first so Finish runs only once, from here.
             StopAllCoroutines();
 
+            // With no guided camera there is nothing to snap, but the step still finishes.
+            if (_camera == null)
+            {
+                Finish();
+                return;
+            }
+
             if (_target == null)
             {
                 if (_lookAtBeforeMove) _camera.transform.LookAt(_newCameraPosition);

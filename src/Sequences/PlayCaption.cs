@@ -33,7 +33,9 @@ namespace WelmeLin.Sequences
         {
             if (_character != null && _character.UseCustomCaptions)
             {
-                Singleton<CaptionsManager>.Instance.SwitchCaptionsSource(_character.CaptionsPanel, _character.CaptionsText, null, null, null);
+                var captionsManager = Singleton<CaptionsManager>.Instance;
+                captionsManager.SwitchCaptionsSource(_character.CaptionsPanel, _character.CaptionsText, captionsManager.CurrentAvatarPanel,
+                    captionsManager.CurrentAvatarImage, captionsManager.CurrentNextButton);
                 Singleton<CaptionsManager>.Instance.ChangeCaptions(_localizedCaptions, _character);
             }
             else

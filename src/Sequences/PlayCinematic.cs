@@ -165,7 +165,8 @@ namespace WelmeLin.Sequences
                 // custom captions.
                 if (!useDefaultCaptions)
                     Singleton<CaptionsManager>.Instance.SwitchCaptionsSource(_character.CaptionsPanel,
-                        _character.CaptionsText, null, null, null);
+                        _character.CaptionsText, Singleton<CaptionsManager>.Instance.CurrentAvatarPanel,
+                        Singleton<CaptionsManager>.Instance.CurrentAvatarImage, Singleton<CaptionsManager>.Instance.CurrentNextButton);
                 Singleton<CaptionsManager>.Instance.ChangeCaptions(_localizedCaptions, _character);
             }
             else

@@ -19,7 +19,7 @@ namespace WelmeLin.Utils
             if (Target == null || PlayerViewsManager.Instance == null)
                 return;
 
-            var screenPosition = PlayerViewsManager.Instance.ActiveCamera.WorldToScreenPoint(Target.position + Offset);
+            var screenPosition = PlayerViewsManager.Instance.ActiveCamera.WorldToScreenPoint(Target.position) + Offset;
             screenPosition.z = 0;
             transform.position = Vector3.Lerp(transform.position, screenPosition, _speed * Time.deltaTime);
         }
