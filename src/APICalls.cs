@@ -73,6 +73,11 @@ public class APICalls : MonoBehaviour
         enrolmentIDsToUpdate.Clear();
         enrolmentIDStatusToUpdate.Clear();
 
+        // A course the service does not return has no status for this trainee.
+        authManager.WriteDRSABCDStatus(string.Empty);
+        authManager.WriteCPRStatus(string.Empty);
+        authManager.WriteDefibStatus(string.Empty);
+
         foreach (var enrolment in JArray.Parse(enrolmentsRequest.text))
         {
             var description = (string)enrolment["courseDescription"];

@@ -1,5 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using WelmeLin.Utils;
 using UnityEngine;
 
@@ -42,14 +44,16 @@ public class UpdatingOfTopics : MonoBehaviour
 
         var index = apiCalls.enrolmentIDNamesToUpdate.IndexOf(description);
 
-        if (index < 0)
-            return;
+        if (index >= 0)
+            apiCalls.enrolmentIDStatusToUpdate[index] = "Completed";
 
-        apiCalls.enrolmentIDStatusToUpdate[index] = "Completed";
-        StartCoroutine(SendCompletion(apiCalls.enrolmentIDsToUpdate[index]));
+        StartCoroutine(SendCompletion(description));
     }
 
-    private IEnumerator SendCompletion(string enrolmentId)
+    /// <summary>
+    /// Looks the enrolment up on the service, since a topic scene's own APICalls holds none.
+    /// </summary>
+    private IEnumerator SendCompletion(string description)
     {
         var credentials = AuthenticationManager.Read();
         var form = new WWWForm();
@@ -65,10 +69,27 @@ public class UpdatingOfTopics : MonoBehaviour
             yield break;
         }
 
+        var headers = new Dictionary<string, string> { { "Authorization", "Bearer " + JsonParser.ParseValue(tokenRequest.text, "access_token") } };
+        var enrolmentsRequest = new WWW(_baseUrl + "/enrolments", null, headers);
+        yield return enrolmentsRequest;
+
+        if (!string.IsNullOrEmpty(enrolmentsRequest.error))
+        {
+            Debug.Log("Progress not sent: " + enrolmentsRequest.error);
+            yield break;
+        }
+
+        var enrolment = JArray.Parse(enrolmentsRequest.text).FirstOrDefault(e => (string)e["courseDescription"] == description);
+
+        if (enrolment == null)
+        {
+            Debug.Log("Progress not sent: no enrolment in " + description);
+            yield break;
+        }
+
         var status = new WWWForm();
         status.AddField("status", "Completed");
-        var headers = new Dictionary<string, string> { { "Authorization", "Bearer " + JsonParser.ParseValue(tokenRequest.text, "access_token") } };
-        var statusRequest = new WWW(_baseUrl + "/enrolments/" + enrolmentId + "/status", status.data, headers);
+        var statusRequest = new WWW(_baseUrl + "/enrolments/" + (string)enrolment["id"] + "/status", status.data, headers);
         yield return statusRequest;
 
         Debug.Log(string.IsNullOrEmpty(statusRequest.error) ? "Progress recorded" : "Progress not sent: " + statusRequest.error);

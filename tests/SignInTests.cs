@@ -180,6 +180,12 @@ namespace WelmeLin.Tests
             Assert.False(buttons._topicButtons[1].PurchaseButton.activeSelf);
             Assert.Equal("Locked", buttons._topicButtons[2].PadLock.CurrentState);
 
+            SignUp("bea@example.invalid", "second");
+            Assert.True(Wait(() => Host.Find("API").GetComponent<APICalls>().enrolmentIDNamesToUpdate.Count == 0));
+            buttons.InternalPlay();
+            Assert.False(buttons._topicButtons[1].ButtonProxy.CanPress);
+            Assert.Equal("Locked", buttons._topicButtons[1].PadLock.CurrentState);
+
             UnityEngine.SceneManagement.SceneManager.Register("CPR", () => Obj("CPR Room"));
             Topic cpr = null;
             Sequence selected = null;
@@ -236,12 +242,18 @@ namespace WelmeLin.Tests
             SignUp("ada@example.invalid", "engine");
             Assert.True(Wait(SignedIn));
             Sequence finish = null;
-            Host.Load(() =>
+            UnityEngine.SceneManagement.SceneManager.Register("CPR", () =>
             {
+                var api = Obj("API");
+                api.tag = "APICalls";
+                api.Add<AuthenticationManager>("skillStatus_Completed", "Completed");
+                api.Add<APICalls>("_baseUrl", _server.BaseUrl);
                 var progress = Obj("Progress").Add<UpdatingOfTopics>("_baseUrl", _server.BaseUrl, "_topicId", "fa_cpr");
                 finish = Add<Sequence>("Finish", null);
                 finish.gameObject.Add<UpdateProgress>("updatingofTopics", progress);
             });
+            UnityEngine.SceneManagement.SceneManager.Open("CPR");
+            Assert.Null(Host.Find("Sign In"));
             finish.Play();
             Assert.True(Wait(() => _server.EnrolmentStatus("ada@example.invalid", "CPR") == "Completed"));
             Assert.Equal("Completed", AuthenticationManager.Read().cpr_status);
