@@ -243,6 +243,8 @@ namespace WelmeLin.Tests
                     "_progressFillImage", Add<Image>("Progress", null), "_lostTrackingTimeAllowance", 0.2f);
             });
             objective.Begin();
+            Host.Frame();
+            Assert.Equal(1f, Host.Find("Progress").GetComponent<Image>().fillAmount);
             Host.PointerDown(chest.gameObject);
             Host.RunRealTime(0.2f);
             Host.PointerUp(chest.gameObject);

@@ -281,7 +281,9 @@ namespace WelmeLin.Tests
                 ghost.gameObject.Add<Materializable>("_transitionDuration", 1f, "_materializeOnEnable", false, "_subObjects", new List<Materializable.MaterializableSubobject>
                     { new Materializable.MaterializableSubobject { Renderer = ghost, InvisibleAmount = 2f, VisibleAmount = -1f } });
                 Obj("Dissolving").Add<DissolveController>("_materials", new List<Material> { new Material(lit) });
-                falling = Add<MoveDownAndDestroy>("Falling", null, "timeToDie", 1f, "speed", 2f);
+                var scaled = Obj("Scaled");
+                scaled.transform.localScale = Vector3.one * 2f;
+                falling = Add<MoveDownAndDestroy>("Falling", scaled, "timeToDie", 1f, "speed", 2f);
                 var target = Obj("Target").transform;
                 target.position = new Vector3(0, 0, 5);
                 particles = Obj("Particles").AddComponent<ParticleSystem>();
@@ -300,6 +302,7 @@ namespace WelmeLin.Tests
 
             block.GetComponent<BoundsDissolver>().DissolveOut();
             Host.Run(0.5f);
+            Assert.InRange(falling.transform.position.y, -1.1f, -1f);
             Assert.Equal("VacuumShaders/Advanced Dissolve/Unlit", block.material.shader.name);
             Assert.InRange(block.material.GetFloat("_DissolveMaskOffset"), 0.7f, 1.3f);
             ghost.GetComponent<Materializable>().Dematerialize();
@@ -310,7 +313,6 @@ namespace WelmeLin.Tests
             Assert.False(Host.Find("Dissolving").activeSelf);
             Assert.Equal(-0.5f, Host.Find("Dissolving").GetComponent<DissolveController>().Get("_materials") is List<Material> m ? m[0].GetFloat("_DissolveMaskOffset") : 0, 1);
             Assert.InRange(ghost.material.GetFloat("_StartPoint"), 1f, 2f);
-            Assert.True(falling.transform.position.y < -2f);
             Host.Run(0.3f);
             Assert.False(ghost.gameObject.activeSelf);
             Assert.True(falling == null);

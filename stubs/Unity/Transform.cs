@@ -108,7 +108,7 @@ namespace UnityEngine
             return new Vector3(local.x / s.x, local.y / s.y, local.z / s.z);
         }
 
-        public void Translate(Vector3 translation) { localPosition += localRotation * translation; }
+        public void Translate(Vector3 translation) { position += rotation * translation; }
 
         public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 
