@@ -73,8 +73,8 @@ public class APICalls : MonoBehaviour
         enrolmentIDsToUpdate.Clear();
         enrolmentIDStatusToUpdate.Clear();
 
-        // A course the service does not return has no status for this trainee.
-        authManager.WriteDRSABCDStatus(string.Empty);
+        // A locked course the service does not return has no status for this trainee; DRSABCD never
+        // locks and keeps the status stored on this device.
         authManager.WriteCPRStatus(string.Empty);
         authManager.WriteDefibStatus(string.Empty);
 

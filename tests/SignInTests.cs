@@ -186,6 +186,20 @@ namespace WelmeLin.Tests
             Assert.False(buttons._topicButtons[1].ButtonProxy.CanPress);
             Assert.Equal("Locked", buttons._topicButtons[1].PadLock.CurrentState);
 
+            Sequence finish = null;
+            Host.Load(() => (finish = Add<Sequence>("Finish", null)).gameObject.Add<UpdateProgress>("updatingofTopics",
+                Obj("Progress").Add<UpdatingOfTopics>("_baseUrl", _server.BaseUrl, "_topicId", "fa_drsabcd")));
+            finish.Play();
+            Host.Frame();
+            buttons = Start(Platform.Mobile, restart: true);
+            var signedIn = false;
+            SignIn.OnSignedIn += () => signedIn = true;
+            Assert.True(Wait(() => signedIn));
+            buttons.InternalPlay();
+            Assert.Equal("Completed", buttons._topicButtons[0].PadLock.CurrentState);
+            Assert.Equal("Completed", AuthenticationManager.Read().drsabcd_status);
+            Assert.Equal("Locked", buttons._topicButtons[1].PadLock.CurrentState);
+
             UnityEngine.SceneManagement.SceneManager.Register("CPR", () => Obj("CPR Room"));
             Topic cpr = null;
             Sequence selected = null;
