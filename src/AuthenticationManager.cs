@@ -17,7 +17,7 @@ public class AuthenticationManager : MonoBehaviour
     public string skill_defib;
 
 
-    public static string filename = ("data.welmelin");
+    public static string filename = ("/data.welmelin");
 
 
     private void Start()
@@ -25,7 +25,7 @@ public class AuthenticationManager : MonoBehaviour
 
         if (Application.platform == RuntimePlatform.WebGLPlayer && !filename.StartsWith("/UserData"))
         {
-            filename = ("/UserData" +  filename); 
+            filename = ("/UserData" +  filename.TrimStart('/')); 
         }
 
     }

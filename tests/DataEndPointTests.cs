@@ -61,7 +61,7 @@ namespace WelmeLin.Tests
         {
             _server.AddAccount("ada@example.invalid", "Ada", "Lovelace", "engine");
             var data = Scene();
-            Assert.Throws<ArgumentNullException>(() => data.RequestLogin("ada@example.invalid", "wrong"));
+            Assert.False(data.RequestLogin("ada@example.invalid", "wrong"));
             Assert.Null(data.AuthenticationToken);
 
             data = Scene("http://127.0.0.1:9");

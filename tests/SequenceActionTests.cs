@@ -301,6 +301,7 @@ namespace WelmeLin.Tests
                 go.Add<ChangeCprPatient>("_newPatientRenderer", patient, "_invertBreathing", false);
                 go.Add<ToggleCprSpeedGuide>("_state", true);
                 go.Add<ProgressFirstAidStage>();
+                go.Add<ProgressFirstAidStage>();
                 go.Add<SetTopicCompletion>("_topicId", "fa_cpr", "_status", true);
             });
             firstAid.Play();
@@ -312,12 +313,12 @@ namespace WelmeLin.Tests
             Assert.False(cpr.CprBreathAnalyser.BreathingInvertDirection);
             Assert.True(((AudioSource)cpr.CprSpeedAnalyser.Get("_audioSource")).isPlaying);
             Assert.True(Host.Find("Stage Complete").activeSelf);
-            Assert.Equal("DANGER", Host.Find("Stage Name").GetComponent<Text>().text);
+            Assert.Equal("CPR", Host.Find("Stage Name").GetComponent<Text>().text);
             Assert.True(UserTopicDataManager.Instance.GetTopicCompletionStatus("fa_cpr"));
             var bar = Host.Find("DRSABCD Bar").GetComponent<RectTransform>();
             Assert.Equal(0f, bar.anchorMax.x);
             Host.Run(3.5f);
-            Assert.Equal(0.5f, bar.anchorMax.x, 3);
+            Assert.Equal(1f, bar.anchorMax.x, 3);
             Assert.Empty(Host.Errors);
         }
 

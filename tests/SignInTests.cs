@@ -98,7 +98,7 @@ namespace WelmeLin.Tests
 
         private void SignUp(string email, string password)
         {
-            Fill(("Sign Up Email", email), ("Sign Up Password", password), ("First Name", "Ada"), ("Last Name", "Lovelace"), ("Email", email), ("Password", password));
+            Fill(("Sign Up Email", email), ("Sign Up Password", password), ("First Name", "Ada"), ("Last Name", "Lovelace"));
             SignIn.GetToken();
         }
 

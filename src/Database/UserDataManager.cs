@@ -115,11 +115,14 @@ namespace WelmeLin.Database
             var tokenExpiry = JsonParser.ParseValue(data, "tokenExpiry");
 
             AuthenticationToken = authToken;
-            // DateTime.Parse throws FormatException on an unparsable expiry and
-            // ArgumentNullException on null, so the token is stored before the expiry can fail.
-            AuthenticationExpiry = DateTime.Parse(tokenExpiry);
 
-            var loginResult = true;
+            // A refused login carries no token or expiry: false, and the previous expiry stays.
+            var loginResult = authToken != null && tokenExpiry != null;
+
+            if (loginResult)
+            {
+                AuthenticationExpiry = DateTime.Parse(tokenExpiry);
+            }
 
             return loginResult;
         }

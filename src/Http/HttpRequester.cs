@@ -59,6 +59,8 @@ namespace WelmeLin.Http
             {
                 Debug.Log(www.error);
             }
+
+            www.Dispose();
         }
     }
 }

@@ -117,14 +117,15 @@ namespace WelmeLin.UserProfile
                 // and the button stays disabled.
                 if(apiCalls.accessToken != string.Empty)
                 {
-                    // The post goes ahead when any one field has text.
-                    if(_SignUpEmailInputField.text != string.Empty || _SignUpFirstName.text != string.Empty || _SignUpLastName.text != string.Empty || _SignUpPasswordInputField.text != string.Empty)
+                    // The post goes ahead only when every field has text.
+                    if(_SignUpEmailInputField.text != string.Empty && _SignUpFirstName.text != string.Empty && _SignUpLastName.text != string.Empty && _SignUpPasswordInputField.text != string.Empty)
                     {
                         apiCalls.PostCustomer(_SignUpFirstName.text, _SignUpLastName.text, _SignUpEmailInputField.text, _SignUpPasswordInputField.text);
                     }
                     else
                     {   
-                        SignUpSuccessfull();
+                        ErrorReason.text = usernameOrPassword_Error;
+                        SignUpUnsuccessfull();
                     }
                 }
             }
@@ -141,9 +142,7 @@ namespace WelmeLin.UserProfile
             {
                 ErrorReason.text = usernameOrPassword_Error;
                 typeOfError.text = typeOfError_SignUp;
-                // Reports through the sign-in failure path, which then sets the error type back to
-                // the sign-in text.
-                SignInUnsuccessfull();
+                SignUpUnsuccessfull();
             }
             else{
                 apiCalls.RequestAuthenticationClient();
@@ -173,7 +172,9 @@ namespace WelmeLin.UserProfile
 
         public void SignUpSuccessfull()
         {
-            // Signs in with the sign-in form's fields, not the sign-up fields.
+            // Signs in with the new account: SignIn reads the sign-in form's fields, so they take the sign-up ones.
+            _emailInputField.text = _SignUpEmailInputField.text;
+            _passwordInputField.text = _SignUpPasswordInputField.text;
             apiCalls.AUTH_userNameInput = _emailInputField.text;
             apiCalls.AUTH_passwordInput = _passwordInputField.text;
             SignIn();

@@ -28,7 +28,7 @@ namespace WelmeLin.WelmeLin
             
             // File.IO does not work on platforms where StreamingAssets sits inside a compressed
             // package. A missing file throws here.
-            var reader = new StreamReader(path);
+            using var reader = new StreamReader(path);
             _configJson = reader.ReadToEnd();
         }
         

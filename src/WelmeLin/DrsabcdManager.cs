@@ -67,8 +67,7 @@ namespace WelmeLin.WelmeLin
                 return;
             }
             
-            // _currentStageIndex has not moved yet, and only changes after the fill delay; two
-            // calls made inside that window pass the same value.
+            // UpdateUI moves _currentStageIndex on, so a second call inside the fill delay passes the next stage.
             UpdateUI(_currentStageIndex + 1);
             
             if (_completionSuccessAudio != null && _audioSource != null)
@@ -93,6 +92,8 @@ namespace WelmeLin.WelmeLin
             _drsabcdStageText.text = _stages[_currentStageIndex].Name.ToUpper();
             
             _drsabcdCompletionPanel.SetActive(true);
+
+            _currentStageIndex = newStage;
             
             StartCoroutine(UpdatePoints());
         }
@@ -118,8 +119,7 @@ namespace WelmeLin.WelmeLin
 
         private void UpdateFill(float newProgress, int newStage)
         {
-            // Any tween or pending index update still running is cancelled, so the bar moves from
-            // wherever it is now.
+            // Any tween still running is cancelled, so the bar moves from wherever it is now.
             iTween.Stop(gameObject);
             StopAllCoroutines();
             
@@ -139,8 +139,7 @@ namespace WelmeLin.WelmeLin
         
         private IEnumerator DelayedUpdateCurrent(int newStage)
         {
-            // Waits only the fill duration, not the show delay as well, so the index moves before
-            // the bar does.
+            // UpdateUI has already moved the index to this stage; this sets it again after the fill duration.
             yield return new WaitForSeconds(_fillAnimDuration);
     
             _currentStageIndex = newStage;

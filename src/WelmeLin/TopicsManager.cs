@@ -55,8 +55,8 @@ namespace WelmeLin.WelmeLin
                 _onSelectTopicSequence.Play();
             }
             
-            // Nothing blocks a second selection during the delay, so each selection queues its own
-            // scene load.
+            // A second selection during the delay replaces the pending scene load, so the last one wins.
+            StopAllCoroutines();
             StartCoroutine(DelayedTopicSelected(topic));
         }
 

@@ -232,16 +232,17 @@ namespace UnityEngine
     }
 
     /// <summary>A real HTTP request, done in the background; a coroutine waits for isDone.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         private static readonly HttpClient Client = new HttpClient();
+        private readonly HttpRequestMessage _message;
         private readonly System.Threading.Tasks.Task<(string text, string error)> _request;
 
         public WWW(string url) : this(url, null, null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            var message = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+            var message = _message = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
             if (postData != null)
                 message.Content = new ByteArrayContent(postData);
             foreach (var header in headers ?? new Dictionary<string, string>())
@@ -273,6 +274,8 @@ namespace UnityEngine
         public bool isDone { get { return _request.IsCompleted; } }
         public string text { get { return _request.Result.text; } }
         public string error { get { return _request.Result.error; } }
+
+        public void Dispose() { _message.Dispose(); }
     }
 
     public class WWWForm
