@@ -276,6 +276,10 @@ namespace WelmeLin.Tests
                 block.sharedMaterial = lit;
                 block.transform.position = new Vector3(0, 1, 0);
                 block.gameObject.Add<BoundsDissolver>("_renderers", new List<Renderer> { block }, "_dissolveDuration", 1f);
+                var hidden = Obj("Hidden Block");
+                hidden.SetActive(false);
+                hidden.AddComponent<MeshRenderer>().sharedMaterial = lit;
+                hidden.Add<BoundsDissolver>("_renderers", new List<Renderer> { hidden.GetComponent<MeshRenderer>() }, "_dissolveDuration", 0.5f);
                 ghost = Obj("Ghost").AddComponent<MeshRenderer>();
                 ghost.sharedMaterial = new Material(lit);
                 ghost.gameObject.Add<Materializable>("_transitionDuration", 1f, "_materializeOnEnable", false, "_subObjects", new List<Materializable.MaterializableSubobject>
@@ -317,6 +321,24 @@ namespace WelmeLin.Tests
             Assert.False(ghost.gameObject.activeSelf);
             Assert.True(falling == null);
             Assert.True(particles.Particles[0].velocity.z > 0);
+
+            // A sweep or wait started earlier gives way to the newer call; a first dissolve-in keeps the shader it found.
+            var dissolving = Host.Find("Dissolving").GetComponent<DissolveController>();
+            dissolving.DissolveIn(0.5f);
+            dissolving.DissolveOut(1f);
+            Host.Run(0.3f);
+            dissolving.DissolveIn(1f);
+            ghost.GetComponent<Materializable>().Materialize();
+            Host.Run(0.5f);
+            ghost.GetComponent<Materializable>().Dematerialize();
+            Host.Run(0.5f);
+            ghost.GetComponent<Materializable>().Materialize();
+            Host.Find("Hidden Block").GetComponent<BoundsDissolver>().DissolveIn();
+            Host.Run(1.2f);
+            Assert.True(dissolving.gameObject.activeSelf);
+            Assert.True(ghost.gameObject.activeSelf);
+            Assert.True(ghost.GetComponent<Materializable>().IsMaterialized);
+            Assert.Equal("Standard", Host.Find("Hidden Block").GetComponent<MeshRenderer>().material.shader.name);
 
             trophy.Appear();
             Host.Run(0.5f);

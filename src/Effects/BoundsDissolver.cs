@@ -22,10 +22,11 @@ namespace WelmeLin.Effects
 
         [SerializeField] private bool _toggleGameObject = true;
 
-        private void Start()
+        private void Awake()
         {
             // Shader names are stored by index to match _renderers, so that list must keep its
-            // order and size afterwards.
+            // order and size afterwards. Awake runs when DissolveIn first activates the object,
+            // before the dissolve shader goes on.
             SaveOriginalShaders();
         }
 

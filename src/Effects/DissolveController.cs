@@ -55,7 +55,8 @@ namespace WelmeLin.Effects
                 _audioSource.Play();
             }
 
-            // Any earlier sweep keeps running alongside this one, since nothing stops it.
+            // An earlier sweep is stopped, so it neither fights this one nor deactivates the object.
+            StopAllCoroutines();
             StartCoroutine(DissolveToValue(0, 1, duration));
         }
 
@@ -67,6 +68,7 @@ namespace WelmeLin.Effects
                 _audioSource.Play();
             }
 
+            StopAllCoroutines();
             StartCoroutine(DissolveToValue(1, 0, duration));
         }
 
@@ -86,6 +88,8 @@ namespace WelmeLin.Effects
 
                 yield return null;
             }
+
+            SetOffset(valueTo);
 
             // Only a sweep ending at 0 (dissolving out) deactivates the object.
             if (valueTo == 0)

@@ -51,6 +51,18 @@ namespace WelmeLin.Effects
             }
         }
 
+        private void OnDestroy()
+        {
+            foreach (var subObject in _subObjects)
+            {
+                // The copies made by .material are this object's own and go with it.
+                if (!subObject.UseSharedMaterial)
+                {
+                    Destroy(subObject.Material);
+                }
+            }
+        }
+
         private void OnEnable()
         {
             if (_materializeOnEnable)
@@ -116,6 +128,8 @@ namespace WelmeLin.Effects
                 _audioSource.Play();
             }
 
+            // A pending wait of an earlier call would end this transition early.
+            StopAllCoroutines();
             StartCoroutine(DelayedMaterialize());
         }
 
@@ -142,6 +156,7 @@ namespace WelmeLin.Effects
                 _audioSource.Play();
             }
 
+            StopAllCoroutines();
             StartCoroutine(DelayedDematerialize());
         }
 
