@@ -21,6 +21,7 @@ namespace WelmeLin.Tests
         private static CprManager Manager => CprManager.Instance;
         private static Transform Mouth => Host.Find("Mouth").transform;
         private static string Shown(string name) => Host.Find(name).GetComponent<Text>().text;
+        private static readonly Material Full = new Material((Shader)null);
 
         private static T Scene<T>(params object[] fields) where T : Objective
         {
@@ -35,6 +36,9 @@ namespace WelmeLin.Tests
                 Image Arc(string name, GameObject parent) => Add<Image>(name, parent);
 
                 var patient = Obj("Patient").AddComponent<SkinnedMeshRenderer>();
+                var flow = Obj("Blood Flow");
+                flow.AddComponent<Animation>();
+                var vessels = Enumerable.Range(0, 3).Select(i => Add<MeshRenderer>("Vessel " + i, flow).transform).ToList();
                 var hands = Obj("Interlocked Hands");
                 hands.transform.position = new Vector3(0, 0.2f, 0.5f);
                 hands.SetActive(false);
@@ -56,7 +60,8 @@ namespace WelmeLin.Tests
                 manager.Add<CprHandSnapper>("_interlockedHands", hands);
                 manager.Add<CprManager>("_cprGaugeUI", gauge, "_compressionsPerSet", 3, "_breathsPerSet", 1,
                     "_cprDurationController", Add<CprDurationController>("Duration", parts, "_timerText", Label("Timer", gauge)),
-                    "_cprDepthAnalyser", depth.Add<CprCompressionDepthAnalyser>("_cprDepthUI", ui, "_interlockedHandsAnimator", hands.AddComponent<Animator>(), "_chestCompressionMeshRenderer", patient),
+                    "_cprDepthAnalyser", depth.Add<CprCompressionDepthAnalyser>("_cprDepthUI", ui, "_interlockedHandsAnimator", hands.AddComponent<Animator>(), "_chestCompressionMeshRenderer", patient,
+                        "_cprBloodFlow", flow.Add<CprBloodFlow>("_fullMaterial", Full, "_emptyMaterial", new Material((Shader)null), "_bloodFlowGroups", vessels)),
                     "_cprSpeedAnalyser", Add<CprCompressionSpeedAnalyser>("Speed", parts, "_audioSource", parts.AddComponent<AudioSource>()),
                     "_cprBreathAnalyser", breath.Add<CprBreathAnalyser>("_patientMouth", mouth.transform, "_mouthProximityThreshold", 0.3f,
                         "_breathProgressBar", Obj("Breath Bar", gauge), "_breathProgressBarFill", Arc("Breath Fill", gauge), "_breathCountText", Label("Breath Count", gauge),
@@ -170,7 +175,7 @@ namespace WelmeLin.Tests
         public void RecordedDatastreamGivesTheSamePeaksForTheSameData()
         {
             Scene<CprBreathObjective>();
-            var recorded = string.Join("\n", Wave(4).Select(d => d.Value));
+            var recorded = string.Join("\n", Wave(4).Select(d => d.Value)) + "\n";
             Manager.CprDatastreamAnalyser.Set("_overrideDatastream", new TextAsset(recorded) { name = "recorded" });
             var first = Manager.CprDatastreamAnalyser.ProcessDatastream(new List<CprData>()).Select(p => (p.Index, p.IsMaxima, p.Ticks)).ToList();
             var second = Manager.CprDatastreamAnalyser.ProcessDatastream(Wave(9)).Select(p => (p.Index, p.IsMaxima, p.Ticks)).ToList();
@@ -184,8 +189,13 @@ namespace WelmeLin.Tests
         {
             Scene<CprBreathObjective>();
             var analyser = Manager.CprDatastreamAnalyser;
-            Assert.Equal(6, analyser.ProcessDatastream(Wave(6)).Count(p => p.IsMaxima));
+            var wave = Wave(6);
+            var peaks = analyser.ProcessDatastream(wave);
+            Assert.Equal(6, peaks.Count(p => p.IsMaxima));
             Assert.Equal(6, analyser.TotalCurrentCompressions);
+            // A peak is the raw sample that its smoothed index stands for, within 6 mm of the top or the bottom.
+            Assert.All(peaks, p => Assert.Equal(wave[p.Index + 10].Ticks, p.Ticks));
+            Assert.All(peaks, p => Assert.InRange(p.IsMaxima ? 55 - p.OriginalValue : p.OriginalValue, 0, 6));
             Assert.Empty(analyser.ProcessDatastream(Enumerable.Range(0, 200).Select(i => new CprData("20", i)).ToList()));
             Assert.Empty(analyser.ProcessDatastream(Wave(1).Take(30).ToList()));
         }
@@ -197,9 +207,10 @@ namespace WelmeLin.Tests
             List<Peak> Peaks(float[] values, long interval) =>
                 values.Select((v, i) => new Peak(v, v, i, i * interval, i % 2 == 0)).ToList();
             var depth = Manager.CprDepthAnalyser;
-            Assert.Equal(100f, depth.StopCpr(Peaks(new[] { 44f, 0f, 44f }, 0)), 3);
+            Assert.Equal(100f, depth.StopCpr(Peaks(new[] { 50f, 0f, 50f }, 0)), 3);
             Assert.Equal(100f, depth.StopCpr(Peaks(new[] { 60f, 0f, 60f }, 0)), 3);
-            Assert.Equal(600f / 44f, depth.StopCpr(Peaks(new[] { 2f, 0f, 2f }, 0)), 3);
+            Assert.Equal(50f, depth.StopCpr(Peaks(new[] { 28f, 0f, 28f }, 0)), 3);
+            Assert.Equal(0f, depth.StopCpr(Peaks(new[] { 2f, 0f, 2f }, 0)), 3);
             Assert.Equal(0f, depth.StopCpr(Peaks(new[] { 44f }, 0)));
 
             var speed = Manager.CprSpeedAnalyser;
@@ -213,11 +224,16 @@ namespace WelmeLin.Tests
         {
             var objective = Scene<CprCompressionDepthObjective>("_compressionsRequired", 3);
             objective.Begin();
-            Feed(0, 55, 30, 55, 35);
+            Feed(0, 55);
+            Assert.Same(Full, Host.Find("Vessel 0").GetComponent<MeshRenderer>().material);
+            Assert.NotSame(Full, Host.Find("Vessel 2").GetComponent<MeshRenderer>().material);
+            wrmhl.Send("ERR");
+            Feed(30, 55, 35);
             Assert.Equal("1/3 compressions", Shown("Compression Count"));
             Feed(10, 55, 40, 15, 52, 30);
             Assert.Equal("3/3 compressions", Shown("Compression Count"));
             Assert.True(objective.IsComplete);
+            Assert.Empty(Host.Errors);
         }
 
         [Fact]

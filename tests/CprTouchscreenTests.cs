@@ -67,6 +67,18 @@ namespace WelmeLin.Tests
             Assert.Equal("Well done!", Shown("Result"));
             Assert.True(int.Parse(Shown("Speed Score").TrimEnd('%')) >= 75);
             Assert.False(Manager.CprCompressionButton.activeSelf);
+
+            // The depth assessment finishes on its count and lets go of the stream for the next run.
+            var depth = new CprTouchscreenCompressionDepthAssessment(2);
+            var finished = 0;
+            depth.OnFinishedAssessment += score => finished++;
+            depth.StartAssessment();
+            Manager.CprCompressionInputStream.OnCompressed();
+            Manager.CprCompressionInputStream.OnCompressed();
+            Assert.Equal(1, finished);
+            Manager.CprCompressionInputStream.StartStream();
+            Manager.CprCompressionInputStream.OnCompressed();
+            Assert.Equal(1, finished);
         }
 
         [Fact]
@@ -124,6 +136,15 @@ namespace WelmeLin.Tests
             guide.Stop();
             Host.Run(1f);
             Assert.False(guide.isPlaying);
+
+            // A session stopped early does not end the next one.
+            var duration = Manager.CprDurationController;
+            duration.StartCpr(1f);
+            Host.Run(0.5f);
+            duration.StopCpr();
+            duration.StartCpr(2f);
+            Host.Run(1f);
+            Assert.True(duration.CprIsActive);
         }
 
         [Fact]

@@ -260,12 +260,24 @@ namespace WelmeLin.Tests
             Assert.True(objectives[0].IsComplete);
             Host.ReleasePointer();
             Assert.Equal(Left, Host.Find("Jaw Handle").transform.position);
+            var jaw = Host.Find("Jaw").GetComponent<MovableBlendshape>();
+            jaw.MoveToEnd(0.3f);
+            Host.Run(0.2f);
+            Assert.InRange(face.GetBlendShapeWeight(1), 90f, 100f);
+            Host.Run(0.3f);
+            Assert.Equal(0f, face.GetBlendShapeWeight(1));
+            jaw.MoveToValue(40f, 0f);
+            Assert.Equal(40f, face.GetBlendShapeWeight(1));
 
             Drag(new Vector3(-0.5f, -0.5f, 0), new Vector3(0f, -0.5f, 0), release: false);
             Host.Frame();
             Assert.True(objectives[1].IsComplete);
             Assert.Equal(0.5f, body.PercentageProgress, 2);
             Host.ReleasePointer();
+            Drag(new Vector3(0f, -0.5f, 0), new Vector3(0.45f, -0.5f, 0), release: false);
+            Host.Run(0.7f);
+            Host.ReleasePointer();
+            Near(new Vector3(0.5f, -0.5f, 0), body.transform.position);
         }
 
         [Fact]
@@ -305,6 +317,15 @@ namespace WelmeLin.Tests
             Press("2");
             Press("Enter");
             Assert.Empty(entered);
+            Assert.Equal("ENTER NUMBER:", display.text);
+            Press("2");
+            Press("Enter");
+            Assert.Empty(entered);
+
+            pad.OnEnterPressed -= entered.Add;
+            Press("1");
+            Press("2");
+            Press("Enter");
             Assert.Equal("ENTER NUMBER:", display.text);
         }
 

@@ -81,10 +81,9 @@ namespace WelmeLin.FirstAid
 
             _lastCompressionPercentage = compressionPercentage;
 
-            // Worked example: with 5 groups and _currentPercentage 0.3, RoundToInt(0.3 * 5 + 1)
-            // gives 2 (Unity rounds halves to even), so group index 2 is filled. Any index outside
-            // the list leaves every group empty.
-            int groupIndexToFill = Mathf.RoundToInt(_currentPercentage * _rendererGroups.Count + 1);
+            // Worked example: with 5 groups and _currentPercentage 0.3, FloorToInt(0.3 * 5) gives 1,
+            // so group index 1 is filled; 0 up to 1 runs through every group from the first.
+            int groupIndexToFill = Mathf.FloorToInt(_currentPercentage * _rendererGroups.Count);
 
             for (int i = 0; i < _rendererGroups.Count; i++)
             {

@@ -222,6 +222,9 @@ namespace WelmeLin.FirstAid
             yield return new WaitForSeconds(0.8f);
             
             _breathProgressBar.SetActive(false);
+
+            // The head is usually still at the mouth after the last breath: its removal is done here.
+            RemovedHead();
             
             // Reset hides the mouth and stops the hand snapper; a StartBreaths called within the
             // 0.8 s is undone when this runs.

@@ -141,15 +141,14 @@ namespace WelmeLin.FirstAid
             for (int i = 0; i < compressionScores.Length; i++)
             {
                 var boundedCompression = Mathf.Clamp(compressions[i], _releaseClamp, _compressClamp);
-                // The value is divided by the clamp span, not offset from the release clamp.
-                // Example with clamps 6..50: a difference of 44 gives 44/44*100 = 100, and 50
-                // gives about 113, which the average clamp later caps.
-                compressionScores[i] = ((boundedCompression / (_compressClamp - _releaseClamp)) * 100);
+                // The value is offset from the release clamp and divided by the clamp span.
+                // Example with clamps 6..50: a difference of 6 gives 0, 28 gives 50 and 50 gives 100.
+                compressionScores[i] = (((boundedCompression - _releaseClamp) / (_compressClamp - _releaseClamp)) * 100);
             }
 
             // Calculate average score
             float averageScore = compressionScores.Sum() / compressionScores.Length;
-            // Caps the mean at 100 because single scores can exceed it.
+            // Caps the mean at 0..100.
             averageScore = Mathf.Clamp(averageScore, 0, 100);
 
             return averageScore;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using WelmeLin.Logs;
 
@@ -55,8 +56,7 @@ namespace WelmeLin.FirstAid
             if (!_isStreaming)
                 return;
 
-            // Ticks are measured from _streamStartTime. StartStream never sets that field, so it
-            // stays at its default.
+            // Ticks are measured from _streamStartTime, which StartStream sets.
             _ticksSinceStart = (DateTime.UtcNow.Subtract(_streamStartTime)).Ticks;
 
             string rawStreamedData = _braydenStream.ReadQueue();
@@ -66,7 +66,8 @@ namespace WelmeLin.FirstAid
 
             // Parsing happens before the sample is stored, so a value that fails to parse is
             // neither stored nor forwarded.
-            var parsedDatastreamFloat = float.Parse(rawStreamedData);
+            if (!float.TryParse(rawStreamedData, NumberStyles.Float, CultureInfo.InvariantCulture, out var parsedDatastreamFloat))
+                return;
 
             // The raw string is kept because the datastream analyser parses it again.
             CprDatastream.Add(new CprData(rawStreamedData, _ticksSinceStart));
@@ -81,6 +82,7 @@ namespace WelmeLin.FirstAid
             LogManager.Log("Starting CPR input stream...");
             // Clearing on start means each run analyses only its own samples.
             CprDatastream.Clear();
+            _streamStartTime = DateTime.UtcNow;
             _isStreaming = true;
         }
 

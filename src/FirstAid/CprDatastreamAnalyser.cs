@@ -119,7 +119,7 @@ namespace WelmeLin.FirstAid
             {
                 for (var i = 0; i < rawDatastream.Count; i++)
                 {
-                    _datastream.Add(new ParsedCprData(float.Parse(rawDatastream[i].Value), rawDatastream[i].Ticks));
+                    _datastream.Add(new ParsedCprData(float.Parse(rawDatastream[i].Value, System.Globalization.CultureInfo.InvariantCulture), rawDatastream[i].Ticks));
                 }
             }
             else
@@ -127,11 +127,11 @@ namespace WelmeLin.FirstAid
                 LogManager.Log("Loading from existing CPR data stream... " + _overrideDatastream.name);
 
                 var rawData = _overrideDatastream.text.Replace("\r", String.Empty);
-                // Override files must hold one integer per line; a blank line, including a
-                // trailing newline, makes int.Parse throw.
-                var rawDatastreamInt = rawData.Split('\n').Select(int.Parse).ToArray();
+                // Override files hold one integer per line; blank lines, such as a trailing
+                // newline, are skipped.
+                var rawDatastreamInt = rawData.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
 
-                var startTicks = 0;
+                long startTicks = 0;
                 foreach (var tick in rawDatastreamInt)
                 {
                     _datastream.Add(new ParsedCprData(tick, startTicks));
@@ -146,8 +146,7 @@ namespace WelmeLin.FirstAid
         {
             List<float> result = new List<float>();
             // Output is shorter than the input by about windowSize, so smoothed index i lines up
-            // with raw index i + windowSize/2, not i. Peaks below index _datastream by smoothed
-            // index, so their values and ticks come from shifted samples.
+            // with raw index i + windowSize/2, not i. Peaks read _datastream at that raw index.
             for (int i = windowSize / 2; i < originalData.Count - (windowSize / 2); i++)
             {
                 float sum = 0;
@@ -189,8 +188,8 @@ namespace WelmeLin.FirstAid
 
             for (int i = _lag + 1; i < input.Count; i++)
             {
-                // Filtered
-                if (_stdFilter[i - 1] > _threshold)
+                // Filtered: in a noisy window, only a sample outside the band of mean plus or minus deviation
+                if (_stdFilter[i - 1] > _threshold && Mathf.Abs(input[i] - _avgFilter[i - 1]) > _stdFilter[i - 1])
                 {
                     if (input[i] > _avgFilter[i - 1])
                     {
@@ -333,15 +332,15 @@ namespace WelmeLin.FirstAid
                     // Look for maximas
                     if (!isItemAtStartOrEnd && _signalRanges[i - 1].Type == SignalRange.SignalType.Maxima && _signalRanges[i + 1].Type == SignalRange.SignalType.Minima)
                     {
-                        var ticks = _datastream[_signalRanges[i].MiddleIndex].Ticks;
-                        _centerPeaks.Add(new Peak(_datastream[_signalRanges[i].MiddleIndex].Value, _smoothedDatastream[_signalRanges[i].MiddleIndex], _signalRanges[i].MiddleIndex, ticks, true));
+                        var ticks = _datastream[_signalRanges[i].MiddleIndex + _smoothingAmount / 2].Ticks;
+                        _centerPeaks.Add(new Peak(_datastream[_signalRanges[i].MiddleIndex + _smoothingAmount / 2].Value, _smoothedDatastream[_signalRanges[i].MiddleIndex], _signalRanges[i].MiddleIndex, ticks, true));
                     }
 
                     // Look for minimas
                     if (!isItemAtStartOrEnd && _signalRanges[i - 1].Type == SignalRange.SignalType.Minima && _signalRanges[i + 1].Type == SignalRange.SignalType.Maxima)
                     {
-                        var ticks = _datastream[_signalRanges[i].MiddleIndex].Ticks;
-                        _centerPeaks.Add(new Peak(_datastream[_signalRanges[i].MiddleIndex].Value, _smoothedDatastream[_signalRanges[i].MiddleIndex], _signalRanges[i].MiddleIndex, ticks, false));
+                        var ticks = _datastream[_signalRanges[i].MiddleIndex + _smoothingAmount / 2].Ticks;
+                        _centerPeaks.Add(new Peak(_datastream[_signalRanges[i].MiddleIndex + _smoothingAmount / 2].Value, _smoothedDatastream[_signalRanges[i].MiddleIndex], _signalRanges[i].MiddleIndex, ticks, false));
                     }
                 }
             }

@@ -63,13 +63,13 @@ namespace WelmeLin.FirstAid
         {
             yield return new WaitForSeconds(secondsDuration);
 
-            // An earlier StopCpr does not stop this coroutine, so StopCpr runs again when it
-            // fires.
+            // An earlier StopCpr stops this coroutine, so it cannot end a later session.
             StopCpr();
         }
 
         public void StopCpr()
         {
+            StopAllCoroutines();
             CprIsActive = false;
             OnCprFinish?.Invoke();
             _timerText.text = string.Empty;

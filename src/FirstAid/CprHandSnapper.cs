@@ -47,6 +47,7 @@ namespace WelmeLin.FirstAid
             if (PlatformManager.IsVr)
             {
                 _isMonitoring = false;
+                _showingInterlockedHands = false;
             }
 
             // Hidden on every platform. In VR this also turns the tracked hand meshes back on.

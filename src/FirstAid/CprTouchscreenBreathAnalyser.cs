@@ -179,6 +179,8 @@ namespace WelmeLin.FirstAid
         public void StopBreaths()
         {
             _isMonitoring = false;
+            // The button is still held after the last breath, so the tally replaces the prompt here.
+            _breathCountText.text = _breathsCount + "/" + _requiredBreaths + " breaths completed";
             
             // Raised before the button is hidden, so listeners that start compressions do so in
             // this same frame.

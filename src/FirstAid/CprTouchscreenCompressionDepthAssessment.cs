@@ -23,8 +23,7 @@ namespace WelmeLin.FirstAid
             base.StartAssessment();
 
             CprCompressionInputStream.StartStream();
-            // The handler is never removed in this class. Stopping the stream is the only thing
-            // ending compression callbacks.
+            // Removed again in FinishedAssessment, so a later run of the stream does not reach it.
             CprCompressionInputStream.OnCompressedEvent += OnCompressionDetected;
 
             Singleton<CprTouchscreenManager>.Instance.CprHandSnapper.ToggleInterlockedHands(true);
@@ -51,6 +50,7 @@ namespace WelmeLin.FirstAid
 
         public override void FinishedAssessment()
         {
+            CprCompressionInputStream.OnCompressedEvent -= OnCompressionDetected;
             CprCompressionInputStream.StopStream();
 
             Singleton<CprTouchscreenManager>.Instance.CprHandSnapper.ToggleInterlockedHands(false);

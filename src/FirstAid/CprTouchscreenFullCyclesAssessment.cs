@@ -51,6 +51,7 @@ namespace WelmeLin.FirstAid
         {
             CompressionCounter.OnRequiredCompressionsReached -= FinishedCompressions;
             List<long> currentCompressionTicks = CprCompressionInputStream.StopStream();
+            DepthAnalyser.StopCpr();
 
             float totalScore = 0;
             float speedScore = 0;

@@ -63,6 +63,7 @@ namespace WelmeLin.FirstAid
         private void CalculateCompressionScore(bool cancelledPartway = false)
         {
             List<long> currentCompressionTicks = CprCompressionInputStream.StopStream();
+            DepthAnalyser.StopCpr();
             
             float totalScore = 0;
             float speedScore = 0;

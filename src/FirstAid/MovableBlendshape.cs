@@ -111,6 +111,8 @@ namespace WelmeLin.FirstAid
             if (_moveCoroutine != null)
                 StopCoroutine(_moveCoroutine);
 
+            // Also ends any snap in progress; stopping here, before the move starts, leaves the move running.
+            StopAllCoroutines();
             _moveCoroutine = StartCoroutine(MoveTo(value, duration));
         }
 
@@ -125,11 +127,11 @@ namespace WelmeLin.FirstAid
         }
 
         /// <summary>
-        /// StopAllCoroutines also ends any snap in progress, so the snapping flag can stay set.
+        /// A snap that MoveToValue ended leaves its flag set, so it is cleared here.
         /// </summary>
         private IEnumerator MoveTo(float value, float duration)
         {
-            StopAllCoroutines();
+            _isSnapping = false;
 
             _isMoving = true;
             float timer = 0f;
@@ -140,9 +142,8 @@ namespace WelmeLin.FirstAid
                 {
                     float currentvalue = blendshape.SkinnedMeshRenderer.GetBlendShapeWeight(blendshape.Mesh.GetBlendShapeIndex(_blendshapeName));
                     // Lerps from the current weight each frame, so motion eases out rather than
-                    // being linear; with duration 0 the loop body runs once at timer 0 and does
-                    // not move the weight.
-                    float newValue = Mathf.Lerp(currentvalue, value, timer * 1f / duration * 1f);
+                    // being linear; with duration 0 the loop body runs once and sets the value.
+                    float newValue = Mathf.Lerp(currentvalue, value, duration > 0f ? timer * 1f / duration * 1f : 1f);
                     blendshape.SkinnedMeshRenderer.SetBlendShapeWeight(blendshape.Mesh.GetBlendShapeIndex(_blendshapeName), newValue);
                 }
 

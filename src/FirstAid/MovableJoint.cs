@@ -129,12 +129,12 @@ namespace WelmeLin.FirstAid
                 float t = Mathf.Lerp(currentProgress, 1, timer * 1f / _snapDuration * 1f);
                 t = Mathf.Clamp01(t);
 
-                // With a mid point, overall progress is used directly as the t of the mid-to-end
-                // half, so a progress of 0.9 is placed at 90% of that half.
+                // With a mid point, overall progress 0.5 to 1 maps back onto the mid-to-end half,
+                // so a progress of 0.9 is placed at 80% of that half.
                 if(_midPosition != null)
                 {
-                    transform.position = Vector3.Lerp(_midPosition.position, _endPosition.position, t);
-                    transform.rotation = Quaternion.Lerp(_midPosition.rotation, _endPosition.rotation, t);
+                    transform.position = Vector3.Lerp(_midPosition.position, _endPosition.position, t * 2 - 1);
+                    transform.rotation = Quaternion.Lerp(_midPosition.rotation, _endPosition.rotation, t * 2 - 1);
                 }
                 else
                 {

@@ -101,6 +101,8 @@ namespace WelmeLin.FirstAid
                 yield return null;
             }
 
+            transform.position = _jointEndPosition.position;
+            transform.rotation = _jointEndPosition.rotation;
             _isSnapping = false;
             _isComplete = true;
             PercentageProgress = 1;

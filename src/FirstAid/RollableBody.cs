@@ -108,7 +108,7 @@ namespace WelmeLin.FirstAid
         }
 
         /// <summary>
-        /// The snap animates only the joints; the body keeps the pose it had when snapping began.
+        /// The snap carries the body and its joints on toward the end pose.
         /// </summary>
         private IEnumerator StartSnap()
         {
@@ -120,6 +120,9 @@ namespace WelmeLin.FirstAid
             {
                 float t = Mathf.Lerp(currentProgress, 1, timer * 1f / _snapDuration * 1f);
                 t = Mathf.Clamp01(t);
+
+                transform.position = Vector3.Lerp(_startPosition, _endPosition.position, t);
+                transform.rotation = Quaternion.Lerp(_startRotation, _endPosition.rotation, t);
 
                 foreach (var rollableJoint in _rollableJoints)
                 {

@@ -135,11 +135,10 @@ namespace WelmeLin.Interactions
 
 		private void EnterPressed()
 		{
-			// Wrong entries clear both the typed and the expected string, so the next Enter
-			// accepts anything until StartKeyPad is called again.
+			// Wrong entries clear only the typed string; the expected string stays until a match.
 			if (_expectedString == _activeString || _expectedString == string.Empty)
 			{
-				OnEnterPressed(_activeString);
+				OnEnterPressed?.Invoke(_activeString);
 
 				if (_resetOnEnter)
 				{
@@ -154,7 +153,8 @@ namespace WelmeLin.Interactions
 
 		private void ShowInvalid()
 		{
-			Reset();
+			_activeString = string.Empty;
+			UpdateUI(_defaultText);
 		}
 	}
 }

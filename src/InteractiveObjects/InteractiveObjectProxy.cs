@@ -78,8 +78,8 @@ namespace WelmeLin.InteractiveObjects
         }
 
         /// <summary>
-        /// Falls back in the same order as DragTargetPosition; with neither present it returns an
-        /// all-zero quaternion.
+        /// Falls back in the same order as DragTargetPosition; with neither present it returns the
+        /// identity rotation.
         /// </summary>
         public Quaternion DragTargetRotation
         {
@@ -90,7 +90,7 @@ namespace WelmeLin.InteractiveObjects
                 if (_dragObject != null)
                     return _dragObject.EndPos.rotation;
 
-                return new Quaternion();
+                return Quaternion.identity;
             }
         }
 

@@ -212,8 +212,9 @@ namespace WelmeLin.InteractiveObjects
         {
             float currentDist = Vector3.Distance(transform.position, Proxy.DragTargetPosition);
             // Example: start 0.4 away, now 0.1 away gives progress 0.75; Lerp clamps progress, so
-            // moving farther than the start keeps the original rotation.
-            float progress = 1 - (currentDist / _dragDistance);
+            // moving farther than the start keeps the original rotation. A drag that starts on
+            // the target counts as arrived.
+            float progress = _dragDistance > 0 ? 1 - (currentDist / _dragDistance) : 1;
 
             transform.rotation = Quaternion.Lerp(_originRotation, Proxy.DragTargetRotation, progress);
         }
