@@ -98,8 +98,15 @@ namespace WelmeLin.Tests
         [Fact]
         public void LookObjectivesFollowTheActiveCamera()
         {
+            JointRotationObjective bend = null;
+            DragJoint handle = null;
             var objectives = Scene(Platform.VR, root =>
             {
+                var arm = Obj("Arm");
+                var end = Obj("Arm End").transform;
+                end.position = new Vector3(1, 0, 0);
+                handle = Add<DragJoint>("Handle", null, "_effector", arm.transform);
+                bend = Add<JointRotationObjective>("Bend", root, "_joint", arm.Add<MovableJoint>("_endPosition", end, "_dragHotspot", handle.transform, "DragJoint", handle));
                 var head = Obj("Head").transform;
                 head.position = new Vector3(0, 0, 2);
                 return new Objective[]
@@ -108,12 +115,19 @@ namespace WelmeLin.Tests
                     Add<CameraProximityAndLookObjective>("Near and look", root, "ShowTooltip", false, "_proximityTarget", head, "_rangeThreshold", 1f, "_lookTarget", head, "_dotThreshold", 0.9f),
                 };
             });
+            // A progress objective's tooltip, completed and still hiding when the next one shows.
+            Host.Frame();
+            handle.transform.position = new Vector3(0.5f, 0, 0);
+            ObjectivesManager.Instance.StartedObjective(bend);
+            Host.Frame();
+            ObjectivesManager.Instance.CompletedObjective(bend);
             foreach (var objective in objectives)
                 objective.Begin();
             ActiveCamera.transform.position = new Vector3(0, 0, 1.5f);
             ActiveCamera.transform.eulerAngles = new Vector3(0, 180, 0);
             Host.Run(1f);
             Assert.All(objectives, o => Assert.False(o.IsComplete));
+            Assert.Equal(0f, Host.Find("Fill").GetComponent<Image>().fillAmount);
             var tooltip = Host.Find("Tooltip(Clone)").transform;
             Assert.Equal("Look at the patient", tooltip.GetComponentInChildren<Text>().text);
             Assert.True(Vector3.Distance(tooltip.position, new Vector3(0, 0.15f, 2)) < 0.05f);
@@ -128,8 +142,10 @@ namespace WelmeLin.Tests
         {
             DragJoint handle = null, lever = null;
             JointSubstituteObjective tilt = null;
+            UiButtonPressObjective press = null;
             var objective = Scene(Platform.Mobile, root =>
             {
+                press = Add<UiButtonPressObjective>("Press", root, "_button", Add<Button>("Ui", null));
                 var joint = Obj("Arm");
                 var end = Obj("Arm End").transform;
                 end.position = new Vector3(1, 0, 0);
@@ -150,8 +166,8 @@ namespace WelmeLin.Tests
                 return Add<JointRotationObjective>("Bend", root, "_joint", movable, "_requiredRangeMin", 0.4f, "_requiredRangeMax", 0.6f);
             });
             Host.Frame();
-            objective.Begin();
             tilt.Begin();
+            objective.Begin();
             handle.transform.position = new Vector3(0.2f, 0, 0);
             Host.Frame();
             Assert.Equal(0.2f, objective.ProgressPercentage, 3);
@@ -162,6 +178,11 @@ namespace WelmeLin.Tests
             Assert.True(objective.IsComplete && tilt.IsComplete);
             Assert.Equal(new Vector3(0.5f, 0, 0), handle.transform.position);
             Assert.Equal(new Vector3(0, 0.5f, 0), lever.transform.position);
+
+            // The next tooltip, shown before the last one hid, fills from its own objective only.
+            press.Begin();
+            Host.Frame();
+            Assert.Equal(0f, Host.Find("Fill").GetComponent<Image>().fillAmount);
         }
 
         [Fact]
@@ -189,6 +210,10 @@ namespace WelmeLin.Tests
                 Host.Click(keys[key].gameObject);
             }
             Assert.True(objective.IsComplete);
+            Assert.False(Host.Find("Key Pad").activeSelf);
+
+            objective.Begin();
+            objective.ForceComplete();
             Assert.False(Host.Find("Key Pad").activeSelf);
         }
 
@@ -244,7 +269,7 @@ namespace WelmeLin.Tests
             });
             objective.Begin();
             Host.Frame();
-            Assert.Equal(1f, Host.Find("Progress").GetComponent<Image>().fillAmount);
+            Assert.Equal(0f, Host.Find("Progress").GetComponent<Image>().fillAmount);
             Host.PointerDown(chest.gameObject);
             Host.RunRealTime(0.2f);
             Host.PointerUp(chest.gameObject);

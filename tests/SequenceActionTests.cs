@@ -222,10 +222,12 @@ namespace WelmeLin.Tests
                 animator = Obj("Animator").Add<Animator>("Parameters", new List<AnimatorControllerParameter>
                     { new AnimatorControllerParameter { name = "Idle" }, new AnimatorControllerParameter { name = "Walk" }, new AnimatorControllerParameter { name = "Talk" } });
                 animator.SetBool("Idle", true);
+                animator.SetBool("Talk", true);
                 director = Obj("Director").AddComponent<PlayableDirector>();
                 var person = Obj("Person");
                 character = person.Add<Character>("AudioSource", person.AddComponent<AudioSource>(), "Animator", person.Add<Animator>("Parameters",
                     new List<AnimatorControllerParameter> { new AnimatorControllerParameter { name = "Talk" }, new AnimatorControllerParameter { name = "Last" } }));
+                character.Animator.SetBool("Last", true);
                 canvas = Obj("Canvas").AddComponent<Canvas>();
                 lookAt = Obj("Head").AddComponent<LookAtIK>();
 
@@ -249,6 +251,7 @@ namespace WelmeLin.Tests
 
                 move = Seq("Move");
                 move.gameObject.Add<MoveCamera>("_target", view, "_cameraDuration", 2f);
+                move.gameObject.Add<StopAudio>("_audio", other, "Delay", 1f);
             });
             other.Play();
             Host.Frame();
@@ -258,7 +261,7 @@ namespace WelmeLin.Tests
             Assert.True(speaker.isPlaying && animation.isPlaying && director.IsPlaying && character.AudioSource.isPlaying);
             Assert.False(other.isPlaying);
             Assert.Same(voice, character.AudioSource.clip);
-            Assert.False(animator.GetBool("Idle"));
+            Assert.False(animator.GetBool("Idle") || animator.GetBool("Talk") || character.Animator.GetBool("Last"));
             Assert.True(animator.GetBool("Walk"));
             Assert.Equal("Wave", animator.CurrentState);
             Assert.True(character.Animator.GetBool("Talk"));
@@ -276,12 +279,14 @@ namespace WelmeLin.Tests
             Host.Run(1f);
             Assert.True(show.IsComplete);
 
+            other.Play();
             move.Play();
             Host.Run(0.3f);
             move.Skip();
             Host.Run(0.5f);
             Assert.True(move.IsComplete);
             Assert.Equal(view.position, camera.transform.position);
+            Assert.False(other.isPlaying);
             Assert.Empty(Host.Errors);
         }
 

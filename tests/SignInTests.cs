@@ -253,9 +253,10 @@ namespace WelmeLin.Tests
         {
             Start(Platform.Mobile);
             _server.Enrol("ada@example.invalid", "CPR");
+            _server.Enrol("ada@example.invalid", "Defib");
             SignUp("ada@example.invalid", "engine");
             Assert.True(Wait(SignedIn));
-            Sequence finish = null;
+            Sequence finish = null, skipped = null;
             UnityEngine.SceneManagement.SceneManager.Register("CPR", () =>
             {
                 var api = Obj("API");
@@ -265,6 +266,8 @@ namespace WelmeLin.Tests
                 var progress = Obj("Progress").Add<UpdatingOfTopics>("_baseUrl", _server.BaseUrl, "_topicId", "fa_cpr");
                 finish = Add<Sequence>("Finish", null);
                 finish.gameObject.Add<UpdateProgress>("updatingofTopics", progress);
+                skipped = Add<Sequence>("Skipped", null);
+                skipped.gameObject.Add<UpdateProgress>("updatingofTopics", Obj("Defib Progress").Add<UpdatingOfTopics>("_baseUrl", _server.BaseUrl, "_topicId", "fa_defib"));
             });
             UnityEngine.SceneManagement.SceneManager.Open("CPR");
             Assert.Null(Host.Find("Sign In"));
@@ -272,6 +275,9 @@ namespace WelmeLin.Tests
             Assert.True(Wait(() => _server.EnrolmentStatus("ada@example.invalid", "CPR") == "Completed"));
             Assert.Equal("Completed", AuthenticationManager.Read().cpr_status);
             Assert.True(finish.IsComplete);
+
+            skipped.Skip();
+            Assert.True(Wait(() => _server.EnrolmentStatus("ada@example.invalid", "Defib") == "Completed"));
         }
 
         [Fact]

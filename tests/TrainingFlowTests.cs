@@ -49,6 +49,27 @@ namespace WelmeLin.Tests
             Host.Frame();
             Assert.True(two.IsComplete);
             Assert.Empty(Host.Errors);
+
+            // Started from an assess stage of another platform, the run still goes on to the next stage.
+            New(Platform.PC);
+            SequenceManager.StartFromAssessStage = true;
+            Stage assess = null, after = null;
+            Host.Load(() =>
+            {
+                var root = Obj("Stages");
+                var intro = Add<Stage>("Intro", root, "_name", "Intro", "Platform", Platform.All);
+                Add<Wait>("hold", Add<Sequence>("I", intro.gameObject, "_name", "I").gameObject);
+                assess = Add<Stage>("Assess", root, "_name", "Assess", "Platform", Platform.VR);
+                Add<WaitDuration>("wait", Add<Sequence>("D", assess.gameObject, "_name", "D").gameObject, "_seconds", 0.2f);
+                after = Add<Stage>("After", root, "_name", "After", "Platform", Platform.All);
+                Add<Wait>("hold", Add<Sequence>("E", after.gameObject, "_name", "E").gameObject);
+                root.Add<SequenceManager>("Stages", new List<Stage> { intro, assess, after }, "AssessStage", assess);
+            });
+            Host.Frame();
+            SequenceManager.StartFromAssessStage = false;
+            Host.Run(0.5f);
+            Assert.True(assess.IsComplete);
+            Assert.True(after.IsActive);
         }
     }
 }

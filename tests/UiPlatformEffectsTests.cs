@@ -35,6 +35,7 @@ namespace WelmeLin.Tests
             RectTransform avatar = null, marker = null, scaled = null, world = null, bar = null;
             Transform patient = null;
             Canvas uiCanvas = null;
+            AudioSource hiddenSound = null;
             Host.Load(() =>
             {
                 Players();
@@ -77,10 +78,22 @@ namespace WelmeLin.Tests
             Assert.Equal(0f, ownPanel.alpha);
             Assert.Same(Host.Find("Caption").GetComponent<Text>(), captions.CurrentCaptionsText);
 
+            var pressed = 0;
+            captions.PressedNextEvent += () => pressed++;
+            captions.OnNextButtonPressed();
+            Assert.Equal(1, pressed);
+            captions.ChangeCaptions(new List<Caption>(), null);
+            Host.Frame();
+            Assert.Equal("", captions.CurrentCaptionsText.text);
+
             ProgressManager.Instance.UpdateMaxImmediate(4);
             ProgressManager.Instance.UpdateProgress(2);
             Host.Run(0.6f);
             Assert.Equal(0.5f, bar.anchorMax.x, 3);
+            ProgressManager.Instance.IncrementProgress();
+            ProgressManager.Instance.IncrementProgress();
+            Host.Run(0.6f);
+            Assert.Equal(1f, bar.anchorMax.x, 3);
 
             Near(new Vector3(960, 540, 2), marker.position);
             Assert.Equal(new Vector3(3, 3, 1), scaled.localScale);
@@ -92,24 +105,33 @@ namespace WelmeLin.Tests
             Host.Load(() => second.AddComponent<PersistentCanvas>());
             Host.Frame();
             Assert.Null(Host.Find("Second Persistent"));
-            UnityEngine.SceneManagement.SceneManager.Register("Next", () => Obj("Next Room").AddComponent<Canvas>());
+            UnityEngine.SceneManagement.SceneManager.Register("Next", () =>
+            {
+                Obj("Next Room").AddComponent<Canvas>();
+                var hidden = Obj("Hidden Canvas");
+                hidden.SetActive(false);
+                hidden.AddComponent<Canvas>();
+                hidden.Add<Materializable>("_audioSource", hiddenSound = hidden.AddComponent<AudioSource>(), "_materializeAudioClip", new AudioClip());
+            });
             var updates = Canvas.ForcedUpdates;
             SceneManager.Instance.LoadScene("Next", false, false);
             Host.Run(0.1f);
             Assert.True(Canvas.ForcedUpdates > updates);
             Assert.True(Host.Find("Next Room").activeSelf);
+            Assert.False(hiddenSound.isPlaying);
         }
 
         [Fact]
         public void FadesRunInTheirDirection()
         {
             New(Platform.PC);
-            Image fadeOut = null, fadeIn = null, screen = null;
+            Image fadeOut = null, fadeIn = null, screen = null, instant = null;
             CanvasGroup group = null;
             Host.Load(() =>
             {
                 fadeOut = Add<FadeImageAlpha>("Out", null, "_duration", 1f, "_loadOnStart", true).GetComponent<Image>();
                 fadeIn = Add<FadeImageAlpha>("In", null, "_duration", 1f, "_fadeOut", false, "_delay", 0.5f).GetComponent<Image>();
+                instant = Add<FadeImageAlpha>("Instant", null, "_fadeOut", false).GetComponent<Image>();
                 group = Obj("Group").AddComponent<CanvasGroup>();
                 group.gameObject.Add<CanvasGroupAlphaAnimator>("_canvasGroup", group, "_duration", 0.5f);
                 screen = Add<Image>("Screen", null);
@@ -117,14 +139,16 @@ namespace WelmeLin.Tests
             });
             Host.Frame();
             fadeIn.GetComponent<FadeImageAlpha>().Fade();
+            instant.GetComponent<FadeImageAlpha>().Fade();
             group.GetComponent<CanvasGroupAlphaAnimator>().Hide(0f);
             FadeManager.Instance.FadeIn(Color.black, 1f);
             Host.Run(0.5f);
             Assert.InRange(fadeOut.color.a, 0.3f, 0.7f);
             Assert.Equal(1f, fadeIn.color.a);
+            Assert.Equal(0f, instant.color.a);
             Host.Run(1.1f);
-            Assert.Equal(1f, fadeOut.color.a, 1);
-            Assert.Equal(0f, fadeIn.color.a, 1);
+            Assert.Equal(1f, fadeOut.color.a);
+            Assert.Equal(0f, fadeIn.color.a);
             Assert.Equal(0f, group.alpha);
             Assert.False(group.blocksRaycasts);
             Assert.Equal(0f, screen.color.a, 2);

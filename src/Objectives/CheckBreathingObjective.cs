@@ -56,8 +56,10 @@ namespace WelmeLin.Objectives
         {
             get
             {
-                // Not gated on _isTiming: with _startTime at MinValue the remaining time is hugely
-                // negative, so progress goes far above 1 until a hold starts.
+                // No progress until a hold starts; _startTime is only meaningful while timing.
+                if (!_isTiming)
+                    return 0f;
+
                 float totalTimeRemaining = (float)(_startTime.AddSeconds(_requiredDurationSeconds) - DateTime.UtcNow).TotalSeconds;
                 // Example: 10 s required and 4 s left gives 0.6. A zero duration divides by zero.
                 return 1f - ((totalTimeRemaining * 1f) / _requiredDurationSeconds) * 1f;

@@ -36,6 +36,9 @@ namespace WelmeLin.Objectives
 
         public override void Complete()
         {
+            // A forced completion closes the keypad too.
+            _keyPad.OnEnterPressed -= KeyPadEntered;
+            _keyPad.gameObject.SetActive(false);
             base.Complete();
         }
 

@@ -35,8 +35,7 @@ namespace WelmeLin.Objectives
 
         public void Start()
         {
-            // The camera is cached once; if the active camera changes later, distance checks still
-            // use this one.
+            // The camera is cached here and again on each Show, as the active camera may change.
             _activeCameraTransform = PlayerViewsManager.Instance.ActiveCamera.transform;
         }
         
@@ -118,10 +117,10 @@ namespace WelmeLin.Objectives
             _radialFillImage.fillAmount = 0;
 
             Objective = objective;
-            // ProgressObjective is not cleared here, only in ForceHide, so an earlier progress
-            // objective is still read if a non-progress one follows without a hide in between.
-            if (Objective is IProgressObjective)
-                ProgressObjective = Objective as IProgressObjective;
+            // Set on every show, null for a non-progress objective, so an earlier progress objective
+            // is never read after a cancelled hide.
+            ProgressObjective = Objective as IProgressObjective;
+            _activeCameraTransform = PlayerViewsManager.Instance.ActiveCamera.transform;
 
             if (target != null)
             {
@@ -176,6 +175,9 @@ namespace WelmeLin.Objectives
 
         public void OnCompleted()
         {
+            if (_isCompleted)
+                return;
+
             _isCompleted = true;
             _radialFillImage.fillAmount = 1;
             _audioSource.clip = _completedAudioClip;

@@ -100,8 +100,8 @@ namespace WelmeLin.Objectives
             _radialFillImage.fillAmount = 0f;
 
             Objective = objective;
-            if (Objective is IProgressObjective)
-                ProgressObjective = Objective as IProgressObjective;
+            ProgressObjective = Objective as IProgressObjective;
+            _activeCameraTransform = Singleton<PlayerViewsManager>.Instance.ActiveCamera.transform;
             
             if (target != null)
             {
@@ -153,6 +153,9 @@ namespace WelmeLin.Objectives
 
         public void OnCompleted()
         {
+            if (_isCompleted)
+                return;
+
             _isCompleted = true;
             _radialFillImage.fillAmount = 1f;
             _audioSource.clip = _completedAudioClip;

@@ -14,7 +14,7 @@ namespace WelmeLin.Sequences
         public override void InternalPlay()
         {
             if (_resetAllOtherStates)
-                for (int i = 0; i < _animationController.parameterCount - 1; i++)
+                for (int i = 0; i < _animationController.parameterCount; i++)
                 {
                     var parameter = _animationController.GetParameter(i);
 

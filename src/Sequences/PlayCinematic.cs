@@ -63,7 +63,7 @@ namespace WelmeLin.Sequences
             // _character and its AudioSource must be set.
             var voiceover = _localizedCaptions
                 .Where(c => c.Language == Singleton<LocalizationManager>.Instance.CurrentLanguage)
-                .FirstOrDefault().Voiceover;
+                .FirstOrDefault()?.Voiceover;
 
             _character.AudioSource.clip = voiceover;
             _character.AudioSource.Play();
@@ -79,9 +79,8 @@ namespace WelmeLin.Sequences
             if (_animator == null)
                 return;
 
-            // As in PlayAnimator, the last parameter is left alone and every parameter is treated
-            // as a bool.
-            for (int i = 0; i < _animator.parameterCount - 1; i++)
+            // As in PlayAnimator, every parameter is treated as a bool and reset.
+            for (int i = 0; i < _animator.parameterCount; i++)
             {
                 var parameter = _animator.GetParameter(i);
 

@@ -30,9 +30,9 @@ namespace WelmeLin.Sequences
             var currentPlatform = PlatformManager.IsVr ? Platform.VR : Platform.PC;
             
             // Stages not meant for this platform are dropped; they are never started or followed,
-            // even if listed in Stages.
+            // even if listed in Stages, unless the run starts from that stage as AssessStage.
             _usableStages = Stages
-                .Where(s => s.Platform == currentPlatform || s.Platform == Platform.All)
+                .Where(s => s.Platform == currentPlatform || s.Platform == Platform.All || (StartFromAssessStage && s == AssessStage))
                 .ToList();
 
             foreach (var stage in _usableStages)
@@ -42,8 +42,7 @@ namespace WelmeLin.Sequences
 
             if (AutoStart)
             {
-                // Needs at least one usable stage, or indexing throws. AssessStage is started
-                // directly and may not be in the usable list.
+                // Needs at least one usable stage, or indexing throws.
                 StartStage(StartFromAssessStage ? AssessStage : _usableStages[0]);
             }
         }

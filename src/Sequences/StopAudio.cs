@@ -18,12 +18,10 @@ namespace WelmeLin.Sequences
             Finish();
         }
 
-        /// <summary>
-        /// Skipping never touches the source, so audio keeps playing.
-        /// </summary>
         public override void Skip()
         {
             StopAllCoroutines();
+            _audio.Stop();
             
             Finish();
         }

@@ -22,13 +22,16 @@ namespace WelmeLin.Sequences
 
         public override void InternalPlay()
         {
-            // Progress is written only on play; skipping finishes without recording any.
             updatingofTopics.UpdateProgression();
             Finish();
         }
 
+        /// <summary>
+        /// Skipping the end of the topic still records its progress.
+        /// </summary>
         public override void Skip()
         {
+            updatingofTopics.UpdateProgression();
             Finish();
         }
     }

@@ -67,9 +67,9 @@ namespace WelmeLin.UI
 
         public void ChangeCaptions (List<Caption> localizedCaptions, Character character)
         {
-            // The first caption matching the current language is used; if none matches,
-            // FirstOrDefault returns null and reading Text throws.
-            string currentCaption = localizedCaptions.FirstOrDefault (c => c.Language == Singleton<LocalizationManager>.Instance.CurrentLanguage).Text;
+            // The first caption matching the current language is used; if none matches, the
+            // captions are hidden.
+            string currentCaption = localizedCaptions.FirstOrDefault (c => c.Language == Singleton<LocalizationManager>.Instance.CurrentLanguage)?.Text;
             ChangeCaptions (currentCaption, character);
         }
 
@@ -142,6 +142,10 @@ namespace WelmeLin.UI
             }
         }
 
-        public void OnNextButtonPressed() { StartCoroutine (DelayedHide()); }
+        public void OnNextButtonPressed()
+        {
+            PressedNextEvent?.Invoke();
+            StartCoroutine (DelayedHide());
+        }
     }
 }

@@ -33,12 +33,11 @@ namespace WelmeLin.UI
             float valueTo   = _fadeOut ? 1 : 0;
             float timer     = 0;
 
-            // Stops on the last frame before timer passes _duration, so the final alpha can fall
-            // short of valueTo by up to one frame's step. A zero duration makes the lerp factor
-            // NaN on the first frame.
+            // The loop stops on the last frame before timer passes _duration, so valueTo is set
+            // after it; a zero duration goes straight to valueTo.
             while (timer <= _duration)
             {
-                float newValue = Mathf.Lerp (valueFrom, valueTo, timer*1/_duration*1);
+                float newValue = Mathf.Lerp (valueFrom, valueTo, _duration > 0 ? timer*1/_duration*1 : 1);
                 Color newColor = _image.color;
                 newColor.a     = newValue;
                 _image.color   = newColor;
@@ -47,6 +46,10 @@ namespace WelmeLin.UI
 
                 yield return null;
             }
+
+            Color finalColor = _image.color;
+            finalColor.a     = valueTo;
+            _image.color     = finalColor;
         }
     }
 }

@@ -33,11 +33,13 @@ namespace WelmeLin.UI
             yield return 1;
 
             // FindObjectsOfTypeAll also returns inactive canvases and assets, not only those in
-            // the open scenes.
+            // the open scenes; only the active ones are toggled.
             var allCanvases = (Resources.FindObjectsOfTypeAll (typeof (Canvas)) as Canvas[]).ToList();
 
             foreach (var canvas in allCanvases)
             {
+                if (!canvas.gameObject.activeInHierarchy) { continue; }
+
                 Canvas.ForceUpdateCanvases();
                 // Toggling twice leaves each canvas in its original state but makes Unity rebuild
                 // its layout.

@@ -15,9 +15,9 @@ namespace WelmeLin.UI
         [SerializeField] private float _fillAnimDuration = 0.5f;
 
         /// <summary>
-        /// Each increment adds 1000, so _max must be in the same units; IncrementMax adds only 1.
+        /// Each increment adds 1, as IncrementMax does.
         /// </summary>
-        public void IncrementProgress() { UpdateFill (_current + 1000); }
+        public void IncrementProgress() { UpdateFill (_current + 1); }
 
         public void UpdateProgress (float newProgress) { UpdateFill (newProgress); }
 
@@ -43,8 +43,7 @@ namespace WelmeLin.UI
 
         private void UpdateFill (float newProgress)
         {
-            // Stops the running tween and its pending commit so two fills don't fight over the
-            // bar.
+            // Stops the running tween so two fills don't fight over the bar.
             iTween.Stop (gameObject);
             StopAllCoroutines();
 
@@ -58,12 +57,14 @@ namespace WelmeLin.UI
                 {"easeType", iTween.EaseType.easeInOutSine},
             });
 
+            // Committed at once, so an increment called mid-animation adds to this target.
+            _current = newProgress;
+
             StartCoroutine (DelayedUpdateCurrent (newProgress));
         }
 
         /// <summary>
-        /// _current changes only after the animation, so an increment called mid-animation starts
-        /// from the old value.
+        /// Sets _current to the same target again once the animation is over.
         /// </summary>
         private IEnumerator DelayedUpdateCurrent (float newProgress)
         {
