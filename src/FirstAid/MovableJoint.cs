@@ -146,6 +146,8 @@ namespace WelmeLin.FirstAid
                 yield return null;
             }
 
+            transform.position = _endPosition.position;
+            transform.rotation = _endPosition.rotation;
             _isSnapping = false;
             _isComplete = true;
             PercentageProgress = 1;

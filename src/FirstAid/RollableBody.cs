@@ -108,7 +108,7 @@ namespace WelmeLin.FirstAid
         }
 
         /// <summary>
-        /// The snap carries the body and its joints on toward the end pose.
+        /// The snap carries the body and its joints on to the end pose.
         /// </summary>
         private IEnumerator StartSnap()
         {
@@ -132,6 +132,15 @@ namespace WelmeLin.FirstAid
 
                 timer += Time.deltaTime;
                 yield return null;
+            }
+
+            transform.position = _endPosition.position;
+            transform.rotation = _endPosition.rotation;
+
+            foreach (var rollableJoint in _rollableJoints)
+            {
+                rollableJoint.Transform.localPosition = rollableJoint.Target.localPosition;
+                rollableJoint.Transform.localRotation = rollableJoint.Target.localRotation;
             }
 
             _isSnapping = false;
