@@ -116,7 +116,7 @@ namespace WelmeLin.Database
 
             AuthenticationToken = authToken;
 
-            // A refused login carries no token or expiry: false, and the previous expiry stays.
+            // A refused login carries no token or expiry: the token is cleared and false returned.
             var loginResult = authToken != null && tokenExpiry != null;
 
             if (loginResult)
