@@ -7,8 +7,4 @@ namespace WelmeLin.FirstAid
     public interface ICprTouchscreenAssessment
     {
     }
-
-    public interface ICprScore
-    {
-    }
 }

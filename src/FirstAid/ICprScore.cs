@@ -3,6 +3,10 @@ using UnityEngine;
 
 namespace WelmeLin.FirstAid
 {
+    public interface ICprScore
+    {
+    }
+
     public class CprBreathsScore : CprScore
     {
         public int BreathsCompleted { get; set; }
