@@ -41,10 +41,7 @@ namespace WelmeLin.FirstAid
             // The whole stream is re-analysed on each tick, so the count is a fresh total each
             // time rather than an increment.
             List<Peak> currentCenterPeaks = DatastreamAnalyser.ProcessDatastream(BraydenInputStream.CprDatastream);
-            int newCompressions = currentCenterPeaks.Count(peak => {
-                const bool isMaxima = true;
-                return peak.IsMaxima == isMaxima;
-            });
+            int newCompressions = currentCenterPeaks.Count(peak => peak.IsMaxima);
 
             // Text and completion checks only run when the total changes, which keeps the label
             // steady between ticks.

@@ -65,9 +65,7 @@ namespace WelmeLin.FirstAid
             float clampedValue = Mathf.Clamp(compressionDepth, 0, _maxDepth);
             // Example with _maxDepth 60: a reading of 30 gives 0.5, and 75 is clamped to 60,
             // giving 1.0.
-            float compressionPercentage = (clampedValue * 1f / _maxDepth) * 1f;
-
-            return compressionPercentage;
+            return clampedValue / _maxDepth;
         }
 
         public void ShowDepthVisuals(float compressionPercentage)

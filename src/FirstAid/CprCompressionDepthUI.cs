@@ -47,10 +47,10 @@ namespace WelmeLin.FirstAid
             _minAcceptableReleasedRangePercentage = 0;
             // Release zone spans 0 to ReleaseClamp/MaxDepth of the arc; the float cast forces
             // floating division. ReleaseClamp 1 and MaxDepth 5 give 0.2.
-            _maxAcceptabledReleasedRangePercentage = (float)DepthController.ReleaseClamp * 1 / DepthController.MaxDepth * 1;
+            _maxAcceptabledReleasedRangePercentage = (float)DepthController.ReleaseClamp / DepthController.MaxDepth;
 
             // Compressed zone runs from CompressClamp/MaxDepth up to full depth (1).
-            _minAcceptableCompressedRangePercentage = (float)DepthController.CompressClamp * 1 / DepthController.MaxDepth * 1;
+            _minAcceptableCompressedRangePercentage = (float)DepthController.CompressClamp / DepthController.MaxDepth;
             _maxAcceptableCompressedRangePercentage = 1;
 
             // Arc Background

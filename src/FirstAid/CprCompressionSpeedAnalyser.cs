@@ -37,8 +37,7 @@ namespace WelmeLin.FirstAid
                 return 0;
 
             // Get list of maximas
-            const bool isMaxima = true;
-            var maximaPeakList = centerPeaks.Where(peak =>peak.IsMaxima == isMaxima).ToList();
+            var maximaPeakList = centerPeaks.Where(peak => peak.IsMaxima).ToList();
 
             if (maximaPeakList.Count < 2)
                 return 0;
@@ -60,9 +59,7 @@ namespace WelmeLin.FirstAid
             long[] tickDifferences = new long[compressionTicks.Length];
             for (int i = 0; i < maximaPeakList.Count - 1; i++)
             {
-                var idealTicks = idealTicksPerCompression;
-                var rateSpeed = compressionTicks[i];
-                tickDifferences[i] = (long)Mathf.Abs(idealTicks - rateSpeed);                
+                tickDifferences[i] = (long)Mathf.Abs(idealTicksPerCompression - compressionTicks[i]);
             }
 
             // Return a percentage-based value
@@ -70,7 +67,7 @@ namespace WelmeLin.FirstAid
             for (int i = 0; i < maximaPeakList.Count - 1; i++)
             {              
                 // Calculate what our own percentage is with our difference
-                compressionScore[i] = (idealTicksPerCompression - tickDifferences[i]) * 1f / idealTicksPerCompression * 1.0f * 100;
+                compressionScore[i] = (idealTicksPerCompression - tickDifferences[i]) * 1f / idealTicksPerCompression * 100;
                 compressionScore[i] = Mathf.Clamp(compressionScore[i], 0, 100);
             }
 

@@ -137,7 +137,7 @@ namespace WelmeLin.FirstAid
                     _datastream.Add(new ParsedCprData(tick, startTicks));
                     // Replayed samples get evenly spaced synthetic ticks, so speed scoring on
                     // replayed data reflects this spacing.
-                    startTicks += (110292); // Fixed tick interval between recorded samples
+                    startTicks += 110292; // Fixed tick interval between recorded samples
                 }
             }
         }
@@ -171,8 +171,7 @@ namespace WelmeLin.FirstAid
             // cleared, which yields no ranges and no peaks.
             if (input.Count <= _lag + 2)
             {
-                List<int> ret = new List<int>();
-                return ret;
+                return new List<int>();
             }
 
             _signals = CreateNewIntListWithZeroValues(input.Count);
@@ -223,8 +222,7 @@ namespace WelmeLin.FirstAid
 
         private List<float> CreateNewFloatListFromRange(List<float> input, int beginIndex, int endIndex)
         {
-            List<float> output = input.GetRange(beginIndex, endIndex - beginIndex + 1);
-            return output;
+            return input.GetRange(beginIndex, endIndex - beginIndex + 1);
         }
 
         private List<int> CreateNewIntListWithZeroValues(int size)
@@ -348,12 +346,7 @@ namespace WelmeLin.FirstAid
 
         private void CountCurrentCompressions()
         {
-            var maximaCount = _centerPeaks.Count(peak => {
-                const bool isMaxima = true; 
-                return peak.IsMaxima == isMaxima;
-            });
-
-            TotalCurrentCompressions = maximaCount;
+            TotalCurrentCompressions = _centerPeaks.Count(peak => peak.IsMaxima);
         }
 
         private void WriteDataToFile()

@@ -49,7 +49,7 @@ namespace WelmeLin.FirstAid
             TimeSpan remainingTime = _endTime.Subtract(DateTime.UtcNow);
 
             // Past the end time the text is left unchanged.
-            if (remainingTime < new TimeSpan(0))
+            if (remainingTime < TimeSpan.Zero)
             {
                 return;
             }

@@ -107,8 +107,8 @@ namespace WelmeLin.FirstAid
 
             // Each total is the mean across cycles; with no cycle scores this divides 0 by 0 and
             // yields NaN.
-            float totalDepthScore = _fullCycleScores.Sum(score => score.DepthPercentage) * 1f / (_fullCycleScores.Count * 1f);
-            float totalSpeedScore = _fullCycleScores.Sum(score => score.SpeedPercentage) * 1f / (_fullCycleScores.Count * 1f);
+            float totalDepthScore = _fullCycleScores.Sum(score => score.DepthPercentage) / _fullCycleScores.Count;
+            float totalSpeedScore = _fullCycleScores.Sum(score => score.SpeedPercentage) / _fullCycleScores.Count;
             float totalScore = (totalDepthScore + totalSpeedScore) / 2;
 
             Score = new CprFullCyclesScore(totalScore, totalDepthScore, totalSpeedScore, _fullCycleScores);

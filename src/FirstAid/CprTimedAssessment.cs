@@ -162,8 +162,8 @@ namespace WelmeLin.FirstAid
             LogManager.Log("CPR timed assessment - completed " + _secondsDuration + " seconds of CPR");
 
             // If the timer ends before any set is recorded, Count is 0 and these become NaN.
-            float totalDepthScore = _fullCycleScores.Sum(score => score.DepthPercentage) * 1f / (_fullCycleScores.Count * 1f);
-            float totalSpeedScore = _fullCycleScores.Sum(score => score.SpeedPercentage) * 1f / (_fullCycleScores.Count * 1f);
+            float totalDepthScore = _fullCycleScores.Sum(score => score.DepthPercentage) / _fullCycleScores.Count;
+            float totalSpeedScore = _fullCycleScores.Sum(score => score.SpeedPercentage) / _fullCycleScores.Count;
             float totalScore = (totalDepthScore + totalSpeedScore) / 2;
 
             Score = new CprTimedScore(totalScore, totalDepthScore, totalSpeedScore, _fullCycleScores);

@@ -55,7 +55,7 @@ namespace WelmeLin.FirstAid
             }
 
             // Convert the ideal BPM to a time span
-            long timeBetweenIdealBeats = (long) (60.0f / _idealBeatsPerMinute * 10000000);
+            long timeBetweenIdealBeats = (long) (60.0f / _idealBeatsPerMinute * System.TimeSpan.TicksPerSecond);
             
             // Compute the closeness of the time difference between input compression ticks and the ideal set of times
             // Note that if the time difference is bigger than the required time, that also takes too long therefore get a bad score
@@ -73,7 +73,7 @@ namespace WelmeLin.FirstAid
             {
                 // Example at 120 BPM: a 0.6s interval is off by 0.1s, giving (0.5-0.1)/0.5 = 80%;
                 // an interval off by 0.5s or more clamps to 0.
-                timePercentageAccuracy[i] = (timeBetweenIdealBeats - timeClosenessAccuracy[i]) * 1.0f / timeBetweenIdealBeats * 1.0f * 100.0f;
+                timePercentageAccuracy[i] = (timeBetweenIdealBeats - timeClosenessAccuracy[i]) * 1.0f / timeBetweenIdealBeats * 100.0f;
                 timePercentageAccuracy[i] = Mathf.Clamp(timePercentageAccuracy[i], 0, 100);
             }
 

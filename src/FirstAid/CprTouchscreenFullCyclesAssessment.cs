@@ -105,8 +105,8 @@ namespace WelmeLin.FirstAid
             LogManager.Log("CPR full cycles assessment - completed " + _fullCyclesRequired + " cycles");
             
             // With no recorded cycles the division is 0f/0f and yields NaN rather than throwing.
-            float depthScore = _fullCycleScores.Sum(score => score.DepthPercentage) * 1f / (_fullCycleScores.Count * 1f);
-            float speedScore = _fullCycleScores.Sum(score => score.SpeedPercentage) * 1f / (_fullCycleScores.Count * 1f);
+            float depthScore = _fullCycleScores.Sum(score => score.DepthPercentage) / _fullCycleScores.Count;
+            float speedScore = _fullCycleScores.Sum(score => score.SpeedPercentage) / _fullCycleScores.Count;
             float totalScore = (depthScore + speedScore) / 2;
 
             Score = new CprFullCyclesScore(totalScore, depthScore, speedScore, _fullCycleScores);

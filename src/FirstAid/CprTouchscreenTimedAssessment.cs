@@ -146,8 +146,8 @@ namespace WelmeLin.FirstAid
             LogManager.Log("CPR timed assessment - completed " + _secondsDuration + " seconds of CPR");
             // Every compression set, including a partial one, weighs equally in these averages; if
             // none was recorded the result is NaN.
-            float depthScore = _fullCycleScores.Sum(score => score.DepthPercentage) * 1f / (_fullCycleScores.Count * 1f);
-            float speedScore = _fullCycleScores.Sum(score => score.SpeedPercentage) * 1f / (_fullCycleScores.Count * 1f);
+            float depthScore = _fullCycleScores.Sum(score => score.DepthPercentage) / _fullCycleScores.Count;
+            float speedScore = _fullCycleScores.Sum(score => score.SpeedPercentage) / _fullCycleScores.Count;
             float totalScore = (depthScore + speedScore) / 2;
 
             Score = new CprTimedScore(totalScore, depthScore, speedScore, _fullCycleScores);

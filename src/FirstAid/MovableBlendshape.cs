@@ -143,7 +143,7 @@ namespace WelmeLin.FirstAid
                     float currentvalue = blendshape.SkinnedMeshRenderer.GetBlendShapeWeight(blendshape.Mesh.GetBlendShapeIndex(_blendshapeName));
                     // Lerps from the current weight each frame, so motion eases out rather than
                     // being linear; with duration 0 the loop body runs once and sets the value.
-                    float newValue = Mathf.Lerp(currentvalue, value, duration > 0f ? timer * 1f / duration * 1f : 1f);
+                    float newValue = Mathf.Lerp(currentvalue, value, duration > 0f ? timer / duration : 1f);
                     blendshape.SkinnedMeshRenderer.SetBlendShapeWeight(blendshape.Mesh.GetBlendShapeIndex(_blendshapeName), newValue);
                 }
 
@@ -164,7 +164,7 @@ namespace WelmeLin.FirstAid
                 foreach (var blendshape in _blendshapes)
                 {
                     float currentBlendshapeValue = blendshape.SkinnedMeshRenderer.GetBlendShapeWeight(blendshape.Mesh.GetBlendShapeIndex(_blendshapeName));
-                    float value = Mathf.Lerp(currentBlendshapeValue, _endValue, timer * 1f / _snapDuration * 1f);
+                    float value = Mathf.Lerp(currentBlendshapeValue, _endValue, timer / _snapDuration);
                     blendshape.SkinnedMeshRenderer.SetBlendShapeWeight(blendshape.Mesh.GetBlendShapeIndex(_blendshapeName), value);
                 }
 

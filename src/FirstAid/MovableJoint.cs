@@ -126,7 +126,7 @@ namespace WelmeLin.FirstAid
 
             while(timer <= _snapDuration)
             {
-                float t = Mathf.Lerp(currentProgress, 1, timer * 1f / _snapDuration * 1f);
+                float t = Mathf.Lerp(currentProgress, 1, timer / _snapDuration);
                 t = Mathf.Clamp01(t);
 
                 // With a mid point, overall progress 0.5 to 1 maps back onto the mid-to-end half,

@@ -91,7 +91,7 @@ namespace WelmeLin.FirstAid
             while (timer <= _snapDuration)
             {
                 // Eases from the captured progress toward 1 over the snap duration.
-                float t = Mathf.Lerp(currentProgress, 1, timer * 1f / _snapDuration * 1f);
+                float t = Mathf.Lerp(currentProgress, 1, timer / _snapDuration);
                 t = Mathf.Clamp01(t);
 
                 transform.position = Vector3.Lerp(_startPosition, _jointEndPosition.position, t);

@@ -118,7 +118,7 @@ namespace WelmeLin.FirstAid
 
             while (timer <= _snapDuration)
             {
-                float t = Mathf.Lerp(currentProgress, 1, timer * 1f / _snapDuration * 1f);
+                float t = Mathf.Lerp(currentProgress, 1, timer / _snapDuration);
                 t = Mathf.Clamp01(t);
 
                 transform.position = Vector3.Lerp(_startPosition, _endPosition.position, t);
