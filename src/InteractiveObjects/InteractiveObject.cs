@@ -157,11 +157,9 @@ namespace WelmeLin.InteractiveObjects
             if (!AnchorTargets.Any())
                 return null;
 
-            InteractiveAnchor closestValidAnchor =
-                GetAvailableAnchorsWithinReach()
+            return GetAvailableAnchorsWithinReach()
                 .OrderBy(t => Vector3.Distance(transform.position, t.transform.position))
                 .FirstOrDefault();
-            return closestValidAnchor;
         }
 
         /// <summary>

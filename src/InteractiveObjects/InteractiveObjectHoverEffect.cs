@@ -28,7 +28,7 @@ namespace WelmeLin.InteractiveObjects
         [SerializeField] private bool _generateSphere;
 
         [SerializeField] private Vector3 _sphereScale = new Vector3(0.1f, 0.1f, 0.1f);
-        [SerializeField] private Vector3 _sphereOffset = new Vector3(0, 0, 0);
+        [SerializeField] private Vector3 _sphereOffset = Vector3.zero;
 
         private void Start()
         {

@@ -73,7 +73,7 @@ namespace WelmeLin.InteractiveObjects
                 if (_dragObject != null)
                     return _dragObject.EndPos.position;
 
-                return new Vector3();
+                return Vector3.zero;
             }
         }
 

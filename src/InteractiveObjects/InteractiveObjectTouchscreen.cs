@@ -104,7 +104,7 @@ namespace WelmeLin.InteractiveObjects
             // consistently relative to the camera.
             bool screenPosIsLeft = screenPos.x < endPos.x;
 
-            Vector3 normal = new Vector3();
+            Vector3 normal;
             if (screenPosIsLeft)
                 normal = Vector3.Cross(Proxy.DragTargetPosition, pos);
             else

@@ -62,7 +62,7 @@ namespace WelmeLin.Objectives
 
                 float totalTimeRemaining = (float)(_startTime.AddSeconds(_requiredDurationSeconds) - DateTime.UtcNow).TotalSeconds;
                 // Example: 10 s required and 4 s left gives 0.6. A zero duration divides by zero.
-                return 1f - ((totalTimeRemaining * 1f) / _requiredDurationSeconds) * 1f;
+                return 1f - totalTimeRemaining / _requiredDurationSeconds;
             }
         }
 

@@ -88,7 +88,7 @@ namespace WelmeLin.Objectives
             // 0.3.
             distance = Mathf.Clamp01(distance);
             
-            var offset = Vector3.Lerp(new Vector3(0, 0, 0), _positionOffset, distance);
+            var offset = Vector3.Lerp(Vector3.zero, _positionOffset, distance);
             _smoothFollow.Offset = offset;
         }
 
@@ -165,9 +165,9 @@ namespace WelmeLin.Objectives
         {
             Objective = null;
             ProgressObjective = null;
-            transform.position = new Vector3(0, 0, 0);
+            transform.position = Vector3.zero;
             _smoothFollow.Target = null;
-            _smoothFollow.Offset = new Vector3(0, 0, 0);
+            _smoothFollow.Offset = Vector3.zero;
             _objectiveText.text = string.Empty;
             _iconImage.sprite = null;
             gameObject.SetActive(false);

@@ -47,8 +47,7 @@ namespace WelmeLin.Objectives
             float percentage = (Screen.width - _minResolution) / (_maxResolution - _minResolution);
             percentage = Mathf.Clamp01(percentage);
 
-            Vector3 offset = ((percentage) * (_maxPositionOffset - _minPositionOffset)) + _minPositionOffset;
-            _positionOffset = offset;
+            _positionOffset = percentage * (_maxPositionOffset - _minPositionOffset) + _minPositionOffset;
         }
 
         private void OnEnable()
@@ -78,7 +77,7 @@ namespace WelmeLin.Objectives
             cameraDistanceToSelf = Mathf.Clamp01(cameraDistanceToSelf);
 
             // Apply offset linearly based on distance to camera from current location
-            Vector3 offset = Vector3.Lerp(new Vector3(0,0,0), _positionOffset, cameraDistanceToSelf);
+            Vector3 offset = Vector3.Lerp(Vector3.zero, _positionOffset, cameraDistanceToSelf);
             _smoothFollow.Offset = offset;
         }
         public void UpdateProgress(float percentage)
@@ -142,9 +141,9 @@ namespace WelmeLin.Objectives
     
             Objective = null;
             ProgressObjective = null;
-            transform.position = new Vector3(0,0,0);
+            transform.position = Vector3.zero;
             _smoothFollow.Target = null;
-            _smoothFollow.Offset = new Vector3(0,0,0);
+            _smoothFollow.Offset = Vector3.zero;
             _objectiveText.text = string.Empty;
             _iconImage.sprite = null;
 
