@@ -28,8 +28,8 @@ public class PlayerReferencesManager : Singleton<PlayerReferencesManager>
         Transform vrPlayer = PlayerViewsManager.Instance.VrPlayer.transform;
         _vrPlayerHandMeshRight = vrPlayer.Find("Hand Models/LoPoly_Hands_Right_Rig/LoPoly_Hand_Mesh_Right").GetComponent<SkinnedMeshRenderer>();
         _vrPlayerHandMeshLeft = vrPlayer.Find("Hand Models/LoPoly_Hands_Left_Rig/LoPoly_Hand_Mesh_Left").GetComponent<SkinnedMeshRenderer>();
-        _vrPlayerHandPalmRight = vrPlayer.Find("Hand Models/LoPoly_Hands_Right_Rig/R_Wrist/R_Palm").GetComponent<Transform>();
-        _vrPlayerHandPalmLeft = vrPlayer.Find("Hand Models/LoPoly_Hands_Left_Rig/L_Wrist/L_Palm").GetComponent<Transform>();
+        _vrPlayerHandPalmRight = vrPlayer.Find("Hand Models/LoPoly_Hands_Right_Rig/R_Wrist/R_Palm");
+        _vrPlayerHandPalmLeft = vrPlayer.Find("Hand Models/LoPoly_Hands_Left_Rig/L_Wrist/L_Palm");
         _vrInteractiveHands.Add(vrPlayer.Find("Hand Models/LoPoly_Hands_Right_Rig/R_Wrist/R_Palm/RightInteractiveHand").GetComponent<InteractiveHand>());
         _vrInteractiveHands.Add(vrPlayer.Find("Hand Models/LoPoly_Hands_Left_Rig/L_Wrist/L_Palm/LeftInteractiveHand").GetComponent<InteractiveHand>());
     }

@@ -22,7 +22,7 @@ namespace WelmeLin.Database
         /// </summary>
         public void OnPressedLogin()
         {
-            var login = UserDataManager.Instance.RequestLogin(_usernameInputField.text, _passwordInputField.text);
+            UserDataManager.Instance.RequestLogin(_usernameInputField.text, _passwordInputField.text);
         }
     }
 }

@@ -77,9 +77,7 @@ namespace WelmeLin.Database
             var data = HttpRequester.Instance.GetRequest(_baseUrl, _pingUrl, _headers);
 
             var statusString = JsonParser.ParseValue(data, "status");
-            var online = statusString == "Ok";
-
-            return online;
+            return statusString == "Ok";
         }
 
         /// <summary>
@@ -89,9 +87,7 @@ namespace WelmeLin.Database
         {
             var data = HttpRequester.Instance.GetRequest(_baseUrl, _appSettingsUrl, _headers);
 
-            var deserialized = JsonConvert.DeserializeObject<KeyValuePair[]>(data);
-
-            return deserialized;
+            return JsonConvert.DeserializeObject<KeyValuePair[]>(data);
         }
 
         /// <summary>

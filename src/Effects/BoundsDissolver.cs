@@ -89,7 +89,7 @@ namespace WelmeLin.Effects
                 timer += Time.deltaTime;
 
                 // Remap range to 0-1
-                float percentage = (timer * 1) / _dissolveDuration * 1;
+                float percentage = timer / _dissolveDuration;
 
                 // Example: duration 2 and timer 0.5 give 0.25 of the way. The last frame can push
                 // past 1; Lerp clamps it to the end height.
@@ -129,7 +129,7 @@ namespace WelmeLin.Effects
 
             foreach (Renderer renderer in _renderers)
             {
-                _originalShaders.Add(renderer.material.shader.name.ToString());
+                _originalShaders.Add(renderer.material.shader.name);
             }
         }
 

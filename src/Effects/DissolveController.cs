@@ -80,7 +80,7 @@ namespace WelmeLin.Effects
             {
                 // Example: timer 0.5 of duration 2 gives 0.25. The timer advances after the write,
                 // so the first frame always writes valueFrom.
-                var newValue = Mathf.Lerp(valueFrom, valueTo, (timer * 1) / duration * 1);
+                var newValue = Mathf.Lerp(valueFrom, valueTo, timer / duration);
 
                 SetOffset(newValue);
 

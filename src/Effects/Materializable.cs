@@ -46,8 +46,8 @@ namespace WelmeLin.Effects
                 // A shared material changes every renderer using that asset; .material gives this
                 // renderer its own instance.
                 subObject.Material = subObject.UseSharedMaterial
-                                     ? subObject.Renderer.GetComponent<Renderer>().sharedMaterial
-                                     : subObject.Renderer.GetComponent<Renderer>().material;
+                                     ? subObject.Renderer.sharedMaterial
+                                     : subObject.Renderer.material;
             }
         }
 

@@ -52,8 +52,7 @@ namespace WelmeLin.Http
 
             if (string.IsNullOrEmpty(www.error))
             {
-                var result = www.text;
-                Debug.Log(result);
+                Debug.Log(www.text);
             }
             else
             {

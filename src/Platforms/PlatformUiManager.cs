@@ -14,8 +14,8 @@ public class PlatformUiManager : Singleton<PlatformUiManager>
         public RectTransform RectTransform;
 
         public bool ChangeLocalScale = true;
-        public Vector3 VrLocalScale = new Vector3(1.0f, 1.0f, 1.0f);
-        public Vector3 MobileLocalScale = new Vector3(1.0f, 1.0f, 1.0f);
+        public Vector3 VrLocalScale = Vector3.one;
+        public Vector3 MobileLocalScale = Vector3.one;
 
         public bool ChangeAnchors = true;
         public Vector2 VrMinAnchors;

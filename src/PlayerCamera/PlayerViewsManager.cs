@@ -107,9 +107,9 @@ namespace WelmeLin.PlayerCamera
                 return;
 
             _mobilePlayer.Camera.GetComponent<Animator>().enabled = false; // Stopping camera shake animation
-            _mobilePlayer.Camera.transform.localPosition = new Vector3(0f, 0f, 0f);
+            _mobilePlayer.Camera.transform.localPosition = Vector3.zero;
             _mobilePlayer.Camera.transform.localEulerAngles = new Vector3(0f, -90f, 0f);
-            _mobilePlayer.Camera.transform.localScale = new Vector3(1f, 1f, 1f);
+            _mobilePlayer.Camera.transform.localScale = Vector3.one;
         }
 
         public void SetPlayerView(PlayerViewType viewType)

@@ -37,7 +37,7 @@ namespace WelmeLin.UI
             // after it; a zero duration goes straight to valueTo.
             while (timer <= _duration)
             {
-                float newValue = Mathf.Lerp (valueFrom, valueTo, _duration > 0 ? timer*1/_duration*1 : 1);
+                float newValue = Mathf.Lerp (valueFrom, valueTo, _duration > 0 ? timer/_duration : 1);
                 Color newColor = _image.color;
                 newColor.a     = newValue;
                 _image.color   = newColor;

@@ -37,7 +37,7 @@ namespace WelmeLin.UI
         {
             // Fill is the anchorMax.x fraction; example: current 500 and max 2000 give 0.25. A
             // _max of 0 gives a division by zero.
-            float newPercent = (_current*1f)/(_max*1f);
+            float newPercent = _current/_max;
             _rect.anchorMax = new Vector2 (newPercent, _rect.anchorMax.y);
         }
 
@@ -74,7 +74,7 @@ namespace WelmeLin.UI
 
         private void TweenFill (float value)
         {
-            float newPercent = (value*1f)/(_max*1f);
+            float newPercent = value/_max;
             _rect.anchorMax = new Vector2 (newPercent, _rect.anchorMax.y);
         }
     }

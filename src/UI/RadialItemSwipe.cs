@@ -12,8 +12,8 @@ namespace WelmeLin.UI
     {
         [SerializeField] private InteractiveButtonProxy _buttonToDisable;
 
-        private Vector2 _initialDragPos = new Vector2();
-        private Vector2 _endDragPos     = new Vector2();
+        private Vector2 _initialDragPos = Vector2.zero;
+        private Vector2 _endDragPos     = Vector2.zero;
 
         [SerializeField] private float _percentageXScreenThreshold = 0.2f;
         [SerializeField] private float _percentageYScreenThreshold = 0.3f;

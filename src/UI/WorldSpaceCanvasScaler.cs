@@ -22,20 +22,18 @@ namespace WelmeLin.UI
 
         private void AdjustSize()
         {
-            _newScreenAspectRatio = (Screen.width*1f)/(Screen.height*1f);
+            _newScreenAspectRatio = (float)Screen.width/Screen.height;
 
             // Example: with an original rect of 1000x500 (ratio 2) on a 1920x1080 screen (ratio
             // about 1.78), the else branch runs and gives about 889x444, keeping the rect's ratio.
             if (_newScreenAspectRatio > _originalRectAspectRatio)
             {
-                float newHeight = ((_newScreenAspectRatio/_originalRectAspectRatio)*_originalRectSizeDelta.y);
-                height = newHeight;
+                height = (_newScreenAspectRatio/_originalRectAspectRatio)*_originalRectSizeDelta.y;
                 width = height*_originalRectAspectRatio;
             }
             else
             {
-                float newWidth= ((_newScreenAspectRatio/_originalRectAspectRatio)*_originalRectSizeDelta.x);
-                width = newWidth;
+                width = (_newScreenAspectRatio/_originalRectAspectRatio)*_originalRectSizeDelta.x;
                 height = width/(_originalRectAspectRatio);
             }
 

@@ -80,7 +80,7 @@ namespace WelmeLin.WelmeLin
         private void UpdateUI(int newStage)
         {
             // Fraction of stages done, from 0 to 1; reaching stage 3 of 7 gives 3/7, about 0.43.
-            var newProgress = ((newStage * 1f) / _stages.Count) * 1f;
+            var newProgress = (float)newStage / _stages.Count;
             
             UpdateFill(newProgress, newStage);
             
@@ -109,7 +109,7 @@ namespace WelmeLin.WelmeLin
         private void UpdateFillImmediate()
         {
             // With an empty stage list this divides by zero, giving NaN.
-            var newProgress = ((_currentStageIndex * 1f) / _stages.Count) * 1f;
+            var newProgress = (float)_currentStageIndex / _stages.Count;
             
             // We're using an anchor on the left and 0.5 top and bottom, so we change the anchor max's x (to the right), not the rect
             //  The max anchor is the right border, the min anchor is the left border
@@ -150,8 +150,7 @@ namespace WelmeLin.WelmeLin
         /// </summary>
         private void TweenFill(float value)
         {
-            var newWidth = value;
-            _rect.anchorMax = new Vector2(newWidth, _rect.anchorMax.y);
+            _rect.anchorMax = new Vector2(value, _rect.anchorMax.y);
         }
     }
 }
